@@ -1,0 +1,15 @@
+using HarmonyLib;
+using MegaCrit.Sts2.Core.Models;
+
+namespace RyoshuMod;
+
+[HarmonyPatch(typeof(CardModel), "get_HasBetaPortrait")]
+internal static class RyoshuCardHasBetaPortraitPatch
+{
+    private static bool Prefix(CardModel __instance, ref bool __result)
+    {
+        if (__instance.Pool is not RyoshuCardPool) return true;
+        __result = RyoshuTextureHelper.LoadTexture(__instance.BetaPortraitPath) != null;
+        return false;
+    }
+}
