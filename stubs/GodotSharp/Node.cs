@@ -115,7 +115,8 @@ public partial class Node : GodotObject
     public override void Free()
     {
         if (Freed) return;
-        _parent?.RemoveChild(this);
+        if (_parent != null) _parent.RemoveChild(this);
+        else if (_tree != null) Exit();
         foreach (var c in _children.ToList()) c.Free();
         base.Free();
     }
@@ -264,6 +265,13 @@ public partial class SceneTree : MainLoop
         Root = new Window { Name = "root" };
         Engine.Tree = this;
         Root.Enter(this);
+    }
+
+    /// <summary>Ends the tree: every node leaves it and is freed.</summary>
+    public void Quit(int exitCode = 0)
+    {
+        Root.Free();
+        if (Engine.Tree == this) Engine.Tree = null;
     }
 
     /// <summary>One frame: deferred calls, tweens, _Process, redraws, queued frees.</summary>
