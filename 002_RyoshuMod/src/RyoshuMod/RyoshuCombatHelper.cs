@@ -42,7 +42,7 @@ internal static class RyoshuCombatHelper
     /// 获得感想 + 记录累计值
     /// 替代原版 PoisePower.GainPoise()，确保 MuteDrum 能读取准确的累计值
     /// </summary>
-    public static async Task GainPoisePower(Player owner, int amount, CardModel? source)
+    public static async Task GainPoisePower(Player owner, int amount, CardModel? source = null)
     {
         if (amount <= 0)
             return;

@@ -20,6 +20,7 @@ public static class Log
 
     public static void Debug(string message) => Write(LogLevel.Debug, null, message);
     public static void Info(string message) => Write(LogLevel.Info, null, message);
+    public static void Info(string message, int level) => Info(message);
     public static void Warn(string message) => Write(LogLevel.Warn, null, message);
     public static void Error(string message) => Write(LogLevel.Error, null, message);
 }

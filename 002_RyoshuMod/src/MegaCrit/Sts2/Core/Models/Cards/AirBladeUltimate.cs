@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using MegaCrit.Sts2.Core.Commands;
+using MegaCrit.Sts2.Core.Entities.Cards;
+using MegaCrit.Sts2.Core.GameActions.Multiplayer;
+using MegaCrit.Sts2.Core.Localization.DynamicVars;
+using MegaCrit.Sts2.Core.Models;
+using MegaCrit.Sts2.Core.ValueProps;
+using RyoshuMod;
+
+namespace MegaCrit.Sts2.Core.Models.Cards;
+
+public sealed class AirBladeUltimate() : CardModel(3, CardType.Attack, CardRarity.Rare, TargetType.AnyEnemy, true)
+{
+    protected override IEnumerable<DynamicVar> CanonicalVars => [new DamageVar(28, ValueProp.Move)];
+
+    protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
+    {
+        ArgumentNullException.ThrowIfNull(cardPlay.Target, "cardPlay.Target");
+        await DamageCmd.Attack(DynamicVars.Damage.BaseValue)
+            .FromCard(this)
+            .Targeting(cardPlay.Target)
+            .WithHitFx("vfx/vfx_attack_slash")
+            .WithAttackerAnim(RyoshuCombatHelper.GetRandomLongAttackAnim(Owner), 0.2f)
+            .Execute(choiceContext);
+    }
+
+    protected override void OnUpgrade()
+    {
+        DynamicVars.Damage.UpgradeValueBy(8m);
+    }
+}

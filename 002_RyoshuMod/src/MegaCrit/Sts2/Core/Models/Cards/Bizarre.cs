@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using MegaCrit.Sts2.Core.Commands;
+using MegaCrit.Sts2.Core.Entities.Cards;
+using MegaCrit.Sts2.Core.GameActions.Multiplayer;
+using MegaCrit.Sts2.Core.HoverTips;
+using MegaCrit.Sts2.Core.Localization.DynamicVars;
+using MegaCrit.Sts2.Core.Models;
+using RyoshuMod;
+
+namespace MegaCrit.Sts2.Core.Models.Cards;
+
+public sealed class Bizarre() : CardModel(1, CardType.Skill, CardRarity.Uncommon, TargetType.Self, true)
+{
+    protected override IEnumerable<IHoverTip> ExtraHoverTips => [HoverTipFactory.FromPower<ErasePower>(), HoverTipFactory.FromPower<MemoryPower>()];
+    protected override IEnumerable<DynamicVar> CanonicalVars =>
+    [
+        new PowerVar<ErasePower>(1),
+        new PowerVar<MemoryPower>(1)
+    ];
+
+    protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
+    {
+        await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
+        await RyoshuCombatHelper.Erase(choiceContext, Owner, DynamicVars["ErasePower"].IntValue, RyoshuCombatHelper.EraseSource.DrawPile, RyoshuCombatHelper.EraseMode.Random);
+        await RyoshuCombatHelper.MemoryRandom(choiceContext, Owner, DynamicVars["MemoryPower"].IntValue);
+    }
+
+    protected override void OnUpgrade()
+    {
+        EnergyCost.UpgradeBy(-1);
+    }
+}

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using MegaCrit.Sts2.Core.Commands;
+using MegaCrit.Sts2.Core.Entities.Cards;
+using MegaCrit.Sts2.Core.GameActions.Multiplayer;
+using MegaCrit.Sts2.Core.HoverTips;
+using MegaCrit.Sts2.Core.Localization.DynamicVars;
+using MegaCrit.Sts2.Core.Models;
+using MegaCrit.Sts2.Core.ValueProps;
+using RyoshuMod;
+
+namespace MegaCrit.Sts2.Core.Models.Cards;
+
+public sealed class DrinkingBlood() : CardModel(1, CardType.Attack, CardRarity.Uncommon, TargetType.AnyEnemy, true)
+{
+    public override bool GainsBlock => true;
+    protected override IEnumerable<IHoverTip> ExtraHoverTips => [HoverTipFactory.FromPower<BleedPower>()];
+    protected override IEnumerable<DynamicVar> CanonicalVars =>
+    [
+        new DamageVar(7, ValueProp.Move)
+    ];
+
+    protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
+    {
+        ArgumentNullException.ThrowIfNull(cardPlay.Target, "cardPlay.Target");
+        await DamageCmd.Attack(DynamicVars.Damage.BaseValue)
+            .FromCard(this)
+            .Targeting(cardPlay.Target)
+            .WithHitFx("vfx/vfx_attack_slash")
+            .WithAttackerAnim(RyoshuCombatHelper.GetRandomShortAttackAnim(Owner), 0.2f)
+            .Execute(choiceContext);
+        var bleed = cardPlay.Target.GetPower<BleedPower>();
+        if (bleed != null)
+        {
+            var amount = bleed.Amount;
+            await PowerCmd.Remove(bleed);
+            await CreatureCmd.GainBlock(Owner.Creature, amount, ValueProp.Unpowered, cardPlay, false);
+        }
+    }
+
+    protected override void OnUpgrade()
+    {
+        DynamicVars.Damage.UpgradeValueBy(3m);
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using MegaCrit.Sts2.Core.Commands;
+using MegaCrit.Sts2.Core.Entities.Cards;
+using MegaCrit.Sts2.Core.GameActions.Multiplayer;
+using MegaCrit.Sts2.Core.HoverTips;
+using MegaCrit.Sts2.Core.Localization.DynamicVars;
+using MegaCrit.Sts2.Core.Models;
+using RyoshuMod;
+
+namespace MegaCrit.Sts2.Core.Models.Cards;
+
+public sealed class EraseMemory() : CardModel(0, CardType.Skill, CardRarity.Common, TargetType.Self, true)
+{
+    protected override IEnumerable<IHoverTip> ExtraHoverTips => [HoverTipFactory.FromPower<ErasePower>()];
+    protected override IEnumerable<DynamicVar> CanonicalVars =>
+    [
+        new PowerVar<ErasePower>(1),
+        new DynamicVar("CardNum", 1)
+    ];
+
+    protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
+    {
+        await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
+        await RyoshuCombatHelper.Erase(choiceContext, Owner, DynamicVars["ErasePower"].IntValue, RyoshuCombatHelper.EraseSource.DrawPile, RyoshuCombatHelper.EraseMode.Select);
+        await CardPileCmd.Draw(choiceContext, DynamicVars["CardNum"].BaseValue, Owner);
+    }
+
+    protected override void OnUpgrade()
+    {
+        DynamicVars["CardNum"].UpgradeValueBy(1m);
+    }
+}

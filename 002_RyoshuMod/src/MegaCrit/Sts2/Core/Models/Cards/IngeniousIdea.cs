@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using MegaCrit.Sts2.Core.Commands;
+using MegaCrit.Sts2.Core.Entities.Cards;
+using MegaCrit.Sts2.Core.GameActions.Multiplayer;
+using MegaCrit.Sts2.Core.HoverTips;
+using MegaCrit.Sts2.Core.Localization.DynamicVars;
+using MegaCrit.Sts2.Core.Models;
+using RyoshuMod;
+
+namespace MegaCrit.Sts2.Core.Models.Cards;
+
+public sealed class IngeniousIdea() : CardModel(1, CardType.Skill, CardRarity.Uncommon, TargetType.Self, true)
+{
+    protected override IEnumerable<IHoverTip> ExtraHoverTips => [EnergyHoverTip];
+    protected override IEnumerable<DynamicVar> CanonicalVars =>
+    [
+        new DynamicVar("CardNum", 3),
+        new EnergyVar(1)
+    ];
+
+    protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
+    {
+        await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
+        await CardPileCmd.Draw(choiceContext, DynamicVars["CardNum"].BaseValue, Owner);
+        if (RyoshuSimpleAHelper.GetPreviousPlayedCardType(this) == CardType.Skill)
+        {
+            await PlayerCmd.GainEnergy(DynamicVars.Energy.BaseValue, Owner);
+        }
+    }
+
+    protected override void OnUpgrade()
+    {
+        DynamicVars["CardNum"].UpgradeValueBy(1m);
+    }
+}

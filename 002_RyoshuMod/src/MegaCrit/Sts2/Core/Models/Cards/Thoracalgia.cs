@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using MegaCrit.Sts2.Core.Commands;
+using MegaCrit.Sts2.Core.Entities.Cards;
+using MegaCrit.Sts2.Core.GameActions.Multiplayer;
+using MegaCrit.Sts2.Core.HoverTips;
+using MegaCrit.Sts2.Core.Localization.DynamicVars;
+using MegaCrit.Sts2.Core.Models;
+using RyoshuMod;
+
+namespace MegaCrit.Sts2.Core.Models.Cards;
+
+public sealed class Thoracalgia() : CardModel(0, CardType.Skill, CardRarity.Curse, TargetType.AnyEnemy, true)
+{
+    public override IEnumerable<CardKeyword> CanonicalKeywords => [CardKeyword.Exhaust];
+    protected override IEnumerable<IHoverTip> ExtraHoverTips => [HoverTipFactory.FromPower<BleedPower>(), HoverTipFactory.FromPower<TraumaPower>()];
+    protected override IEnumerable<DynamicVar> CanonicalVars =>
+    [
+        new PowerVar<BleedPower>(10),
+        new PowerVar<TraumaPower>(1)
+    ];
+
+    protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
+    {
+        ArgumentNullException.ThrowIfNull(cardPlay.Target, "cardPlay.Target");
+        await PowerCmd.Apply<BleedPower>(cardPlay.Target, DynamicVars["BleedPower"].IntValue, Owner.Creature, this);
+        await PowerCmd.Apply<TraumaPower>(cardPlay.Target, DynamicVars["TraumaPower"].IntValue, Owner.Creature, this);
+    }
+
+    protected override void OnUpgrade()
+    {
+        DynamicVars["BleedPower"].UpgradeValueBy(5m);
+    }
+}
