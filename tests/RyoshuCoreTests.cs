@@ -33,7 +33,9 @@ public class RyoshuCoreTests : RyoshuTest
     {
         Do("combat 2 30");
         Assert.Equal((5, 3, 7), (Hand.Count, Me.Energy, Pile(PileType.Draw).Count));
-        Do("play RyoshuDefend", "end");
+        Do("play RyoshuDefend");
+        Assert.Equal(2, Me.Energy);
+        Do("end");
         Assert.Equal(12 - 5, Lost(Me.Creature));
         Assert.Equal((0, 2, 5), (Me.Creature.Block, CombatManager.Instance.State!.RoundNumber, Hand.Count));
         Fails("play RyoshuStrike 5");
@@ -134,9 +136,11 @@ public class RyoshuCoreTests : RyoshuTest
         Fight();
         Do("card Typhoon", "play Typhoon", "play RyoshuStrike");
         Assert.Equal(12, Lost(Dummy));
-        Do("power RewriteDestinyPower 1", "end", "play RyoshuStrike");
+        Do("power RewriteDestinyPower 1", "end");
         Assert.False(Me.Creature.HasPower<MultiAttackPower>());
-        Assert.Single(Hand, c => c.BaseReplayCount == 1);
+        Assert.IsType<SacrificeMemory>(Assert.Single(Hand, c => c.BaseReplayCount == 1));
+        Do("play SacrificeMemory", "choose 0", "choose 0");
+        Assert.Equal((2, 4), (Pile(PileType.Exhaust).Count, Hand.Count));
     }
 
     [Fact]
@@ -165,10 +169,9 @@ public class RyoshuCoreTests : RyoshuTest
         Fight();
         Do("power MugaPower 10", "power MugaPower 1");
         Assert.Equal((51, 4, 1, 4), (Me.Energy, Of<PoisePower>(Me.Creature), Of<StrengthPower>(Me.Creature), Me.Creature.Block));
-        Do("relic TouchOfOrobas");
+        Do("relic TouchOfOrobas", "power MugaPower 1");
         Assert.IsType<TianshaStarBladeWound>(Me.Relics[0]);
-        Do("combat", "power MugaPower 1");
-        Assert.Equal(6, Me.Energy);
+        Assert.Equal(51 + 3, Me.Energy);
     }
 
     [Fact]

@@ -7,6 +7,8 @@ using MegaCrit.Sts2.Core.Entities.Cards;
 using MegaCrit.Sts2.Core.Entities.Creatures;
 using MegaCrit.Sts2.Core.Entities.Players;
 using MegaCrit.Sts2.Core.Models;
+using MegaCrit.Sts2.Core.Models.Relics;
+using MegaCrit.Sts2.Core.Nodes.Combat;
 using MegaCrit.Sts2.Core.Runs;
 
 namespace Host;
@@ -44,10 +46,11 @@ public static partial class Commands
         _action = null;
         if (Cm.State == null && Cm.LastCombatWon is { } won && RunManager.Instance.State != null)
             Console.WriteLine(won ? "combat won" : "combat lost");
+        PrintSounds();
         done.GetAwaiter().GetResult();
     }
 
-    private static string CardText(CardModel c) => $"{c.Id.Entry}{(c.IsUpgraded ? "+" : "")} ({c.EnergyCost.Current})";
+    private static string CardText(CardModel c) => $"{c.Id.Entry}{(c.IsUpgraded ? "+" : "")} ({c.EnergyCost.Current}){(c.BaseReplayCount > 0 ? $" x{c.BaseReplayCount + 1}" : "")}";
     private static string Powers(Creature c) => string.Join(", ", c.Powers.Where(p => p.IsVisible).Select(p => $"{p.Id.Entry} {p.Amount}"));
     private static Type ModelType<T>(string name) => ModelDb.AllTypes.FirstOrDefault(t => typeof(T).IsAssignableFrom(t) && t.Name.Equals(name, StringComparison.OrdinalIgnoreCase))
         ?? throw new InvalidOperationException($"no {typeof(T).Name[..^5].ToLowerInvariant()} {name}");
@@ -64,12 +67,14 @@ public static partial class Commands
         Console.WriteLine($"{character.Id.Entry}: HP {Me.Creature.CurrentHp}/{Me.Creature.MaxHp}, gold {Me.Gold}");
         Console.WriteLine($"deck: {string.Join(", ", Me.Deck.Cards.Select(CardText))}");
         Console.WriteLine($"relics: {string.Join(", ", Me.Relics.Select(r => r.Id.Entry))}");
+        Console.WriteLine($"top panel icon: {Tex(((Godot.TextureRect)character.Icon).Texture)}, outline {Tex(character.IconOutlineTexture)}");
         Console.WriteLine($"potions: {string.Join(", ", character.PotionPool.AllPotions.Select(p => p.Id.Entry))}");
     }
 
     /// <summary>combat [n] [hp] [elite]: a combat against n training dummies that attack each turn.</summary>
     public static void Combat(string[] a)
     {
+        if (Cm.State != null) throw new InvalidOperationException("already in combat");
         var n = a.Length > 0 && int.TryParse(a[0], out var x) ? x : 1;
         var hp = a.Length > 1 && int.TryParse(a[1], out var y) ? y : 40;
         Act(() => CombatManager.Instance.StartCombat(Me, n, hp, a.Contains("elite")));
@@ -89,7 +94,8 @@ public static partial class Commands
             Console.WriteLine($"enemy {i++} {e.Name} HP {e.CurrentHp}/{e.MaxHp} block {e.Block}{(e.IsDead ? " dead" : $" intent attack {e.Monster!.AttackDamage}")}");
             Console.WriteLine($"  powers: {Powers(e)}");
         }
-        Console.WriteLine($"hand: {string.Join(", ", Pile(PileType.Hand).Cards.Select((c, j) => $"{j} {CardText(c)}"))}");
+        var placed = new NPlayerHand().Arrange(Pile(PileType.Hand).Cards);
+        Console.WriteLine($"hand: {string.Join(", ", placed.Select((c, j) => $"{j} {CardText(c.Model!)} at {c.Position.X:0},{c.Position.Y:0} {c.RotationDegrees:0.#}°"))}");
         Console.WriteLine($"piles: draw {Pile(PileType.Draw).Cards.Count}, discard {Pile(PileType.Discard).Cards.Count}, exhaust {Pile(PileType.Exhaust).Cards.Count}");
     }
 
@@ -106,16 +112,19 @@ public static partial class Commands
     {
         var relic = ((RelicModel)ModelDb.Get(ModelType<RelicModel>(a[0]))).ToMutable();
         Act(() => RelicCmd.Obtain(relic, Me));
-        Console.WriteLine($"obtained {relic.Id.Entry}");
+        Console.WriteLine($"obtained {relic.Id.Entry} (icon {Tex(relic.Icon)}, outline {Tex(relic.IconOutline)})");
+        if (relic is DustyTome tome) Console.WriteLine($"ancient card: {tome.AncientCard?.Entry}");
     }
 
     /// <summary>power &lt;Name&gt; &lt;n&gt; [enemy]: applies a power to the player, or to that enemy.</summary>
     public static void Power(string[] a)
     {
         var target = a.Length > 2 ? Enemy(a[2]) : Me.Creature;
-        var apply = typeof(PowerCmd).GetMethod(nameof(PowerCmd.Apply))!.MakeGenericMethod(ModelType<PowerModel>(a[0]));
+        var type = ModelType<PowerModel>(a[0]);
+        var apply = typeof(PowerCmd).GetMethod(nameof(PowerCmd.Apply))!.MakeGenericMethod(type);
         Act(() => (Task)apply.Invoke(null, [target, decimal.Parse(a[1]), Me.Creature, null])!);
-        Console.WriteLine($"{target.Name}: {Powers(target)}");
+        var power = target.Powers.FirstOrDefault(p => p.GetType() == type);
+        Console.WriteLine($"{target.Name}: {Powers(target)}{(power == null ? "" : $" ({power.Id.Entry} icon {Tex(power.Icon)}, big {Tex(power.BigIcon)})")}");
     }
 
     public static void Upgrade(string[] a)

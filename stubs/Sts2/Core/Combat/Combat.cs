@@ -186,6 +186,13 @@ namespace MegaCrit.Sts2.Core.Combat
             if (!await CheckEnd()) await StartPlayerTurn();
         }
 
+        /// <summary>Drops the combat in progress, as leaving the run does.</summary>
+        internal void Abandon()
+        {
+            State = null;
+            NCombatRoom.Instance = null;
+        }
+
         /// <summary>Ends the combat once every enemy or the player is dead; true when it ended.</summary>
         public async Task<bool> CheckEnd()
         {
@@ -194,6 +201,7 @@ namespace MegaCrit.Sts2.Core.Combat
             var won = !state.HittableEnemies.Any();
             if (!won && Player!.Creature.IsAlive) return false;
             if (won) await Hook.Each(state, m => m.AfterCombatVictory(state.Room));
+            if (won) Saves.SaveManager.Instance.Progress.RecordCombatWon(Player!, state.Room.RoomType == RoomType.Elite);
             await Hook.Each(state, m => m.AfterCombatEnd(state.Room));
             Player!.Creature.PowerList.Clear();
             Player.Creature.Block = 0;

@@ -290,14 +290,10 @@ namespace MegaCrit.Sts2.Core.Commands
         public static void PlayFullScreenInCombat(string path) => Played.Add(path);
     }
 
-    /// <summary>Sounds are recorded, not heard.</summary>
+    /// <summary>Plays a sound event through the audio manager, which records it.</summary>
     public static class SfxCmd
     {
-        public static List<string> Played { get; } = new();
-        public static void Play(string path)
-        {
-            if (path.Length > 0) Played.Add(path);
-        }
+        public static void Play(string path) => Nodes.Audio.NAudioManager.Instance.PlayOneShot(path);
     }
 
     public static class Cmd

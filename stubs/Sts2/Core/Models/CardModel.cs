@@ -113,7 +113,7 @@ namespace MegaCrit.Sts2.Core.Models
 
         public virtual Texture2D Portrait
         {
-            [MethodImpl(MethodImplOptions.NoInlining)] get => (Texture2D)AssetCache.Instance.LoadAsset(HasPortrait ? PortraitPath : BetaPortraitPath)!;
+            [MethodImpl(MethodImplOptions.NoInlining)] get => (Texture2D)AssetCache.Instance.LoadAsset(HasPortrait || !HasBetaPortrait ? PortraitPath : BetaPortraitPath)!;
         }
 
         protected abstract Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay);

@@ -87,6 +87,7 @@ namespace MegaCrit.Sts2.Core.Runs
         /// <summary>A run with one player: the character's HP, gold, deck and starting relics.</summary>
         public async Task<Player> StartRun(CharacterModel character, string seed = "seed")
         {
+            Combat.CombatManager.Instance.Abandon();
             State = new RunState(seed);
             ActChangeSynchronizer = new();
             var player = new Player(character, State);
