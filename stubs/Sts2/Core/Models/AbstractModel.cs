@@ -89,7 +89,7 @@ namespace MegaCrit.Sts2.Core.Models
             lock (Canonical) return Canonical.TryAdd(type, made) ? made : Canonical[type];
         }
 
-        public static CardModel Card<T>() where T : CardModel => (CardModel)Get(typeof(T));
+        public static T Card<T>() where T : CardModel => (T)Get(typeof(T));
         public static T Relic<T>() where T : RelicModel => (T)Get(typeof(T));
         public static T Power<T>() where T : PowerModel => (T)Get(typeof(T));
         public static T Character<T>() where T : CharacterModel => (T)Get(typeof(T));
@@ -97,11 +97,21 @@ namespace MegaCrit.Sts2.Core.Models
         public static T RelicPool<T>() where T : RelicPoolModel => (T)Get(typeof(T));
         public static T PotionPool<T>() where T : PotionPoolModel => (T)Get(typeof(T));
 
+        private static (int Assemblies, Type[] Types) _types;
+
         /// <summary>Every concrete model type of the loaded assemblies, the game's and each add-on's.</summary>
-        public static IEnumerable<Type> AllTypes => AppDomain.CurrentDomain.GetAssemblies()
-            .Where(a => !a.IsDynamic)
-            .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.OfType<Type>(); } })
-            .Where(t => t.IsClass && !t.IsAbstract && typeof(AbstractModel).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null);
+        public static IEnumerable<Type> AllTypes
+        {
+            get
+            {
+                var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+                if (_types.Assemblies != assemblies.Length)
+                    _types = (assemblies.Length, assemblies.Where(a => !a.IsDynamic)
+                        .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.OfType<Type>(); } })
+                        .Where(t => t.IsClass && !t.IsAbstract && typeof(AbstractModel).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null).ToArray());
+                return _types.Types;
+            }
+        }
 
         public static T? GetByIdOrNull<T>(ModelId id) where T : AbstractModel =>
             AllTypes.FirstOrDefault(t => typeof(T).IsAssignableFrom(t) && GetId(t) == id) is { } type ? (T)Get(type) : null;

@@ -91,7 +91,7 @@ namespace MegaCrit.Sts2.Core.Models
 
         protected virtual bool ShouldGlowGoldInternal => false;
         public bool ShouldGlowGold => ShouldGlowGoldInternal;
-        protected IHoverTip EnergyHoverTip => new ModelHoverTip("static_hover_tips", new ModelId("tip", "ENERGY"));
+        protected IHoverTip EnergyHoverTip => new ModelHoverTip(new("static_hover_tips", "ENERGY.title"), () => new("static_hover_tips", "ENERGY.description"));
 
         /// <summary>The pool that lists this card.</summary>
         public virtual CardPoolModel Pool => ModelDb.AllCardPools.FirstOrDefault(p => p.AllCards.Any(c => c.GetType() == GetType()))

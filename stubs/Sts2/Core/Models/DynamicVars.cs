@@ -55,17 +55,19 @@ namespace MegaCrit.Sts2.Core.Localization.DynamicVars
 namespace MegaCrit.Sts2.Core.HoverTips
 {
     /// <summary>A model's tip; its text is read from the localization tables when shown.</summary>
-    public class ModelHoverTip(string table, ModelId id) : IHoverTip
+    public class ModelHoverTip(LocString title, Func<LocString> description) : IHoverTip
     {
-        public string Title => new LocString(table, id.Entry + ".title").GetFormattedText();
-        public string Description => new LocString(table, id.Entry + ".description").GetFormattedText();
-        public ModelId Id => id;
+        public string Title => title.GetFormattedText();
+        public string Description => description().GetFormattedText();
     }
 
     public static class HoverTipFactory
     {
-        public static IHoverTip FromPower<T>() where T : PowerModel => new ModelHoverTip("powers", ModelDb.GetId(typeof(T)));
-        public static IHoverTip FromCard<T>() where T : CardModel => new ModelHoverTip("cards", ModelDb.GetId(typeof(T)));
+        public static IHoverTip FromPower<T>() where T : PowerModel =>
+            new ModelHoverTip(new("powers", typeof(T).Name + ".title"), () => ModelDb.Power<T>().Description);
+
+        public static IHoverTip FromCard<T>() where T : CardModel =>
+            new ModelHoverTip(new("cards", typeof(T).Name + ".title"), () => new("cards", typeof(T).Name + ".description"));
     }
 }
 
