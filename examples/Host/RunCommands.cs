@@ -145,13 +145,15 @@ public static partial class Commands
         Act(() => Cm.PlayFromHand(card, target));
     }
 
-    public static void Choose(string[] a) => Answer(a.Select(s => _selection?.Request.Options[int.Parse(s)]!).ToList());
+    public static void Choose(string[] a) => Answer(a.Select(s => _selection?.Request.Options[int.Parse(s)]!).Distinct().ToList());
 
     public static void Skip(string[] a) => Answer([]);
 
     private static void Answer(IReadOnlyList<CardModel> cards)
     {
-        var (_, answer) = _selection ?? throw new InvalidOperationException("nothing to choose");
+        var (request, answer) = _selection ?? throw new InvalidOperationException("nothing to choose");
+        if ((cards.Count < request.Min && !(request.CanSkip && cards.Count == 0)) || cards.Count > request.Max)
+            throw new InvalidOperationException($"choose {request.Min}-{request.Max}");
         _selection = null;
         Console.WriteLine($"chose: {string.Join(", ", cards.Select(CardText))}");
         answer.SetResult(cards);
