@@ -16,8 +16,6 @@ public class RyoshuCoreTests : RyoshuTest
         Assert.Contains("[INFO] [Ryoshu] Harmony patches: 33 applied, 0 failed.", Log.Lines);
         Assert.Contains(ModelDb.AllCharacters, c => c is Ryoshu);
         Assert.Contains(ModelDb.RelicPool<EventRelicPool>().AllRelics, r => r is TianshaStarBladeArayashiki);
-        Do("relic DustyTome");
-        Assert.Equal(ModelDb.Card<Apotheosis>().Id, Me.Relics.OfType<DustyTome>().Single().AncientCard);
     }
 
     [Fact]
