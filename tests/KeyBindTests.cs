@@ -12,7 +12,7 @@ public class KeyBindTests : MapTest
         Assert.Equal(Key.F2, Config.Data.TextInputKey);
         Assert.Equal(["F2", "Backspace"], Shown<Button>().Select(b => b.Text).Where(t => t is "F2" or "Backspace"));
         Do("wait 1.3", "press Close", "key F2");
-        Assert.Contains("\"TextInputKey\": \"F2\"", File.ReadAllText(ConfigFile));
+        Assert.Contains("\"TextInputKey\": \"F2\"", Saved());
         Assert.True(TextInputDialog.IsOpen);
     }
 
@@ -42,7 +42,7 @@ public class KeyBindTests : MapTest
         File.WriteAllText(ConfigFile, "{not json");
         Config.Load();
         Assert.Equal(Key.Backspace, Config.Data.ClearDrawingsKey);
-        Assert.Equal("{not json", File.ReadAllText(ConfigFile));
+        Assert.Equal("{not json", Saved());
     }
 
     [Fact]
@@ -56,7 +56,7 @@ public class KeyBindTests : MapTest
         Thread.Sleep(600);
         Assert.False(File.Exists(ConfigFile));
         Thread.Sleep(900);
-        Assert.Contains("\"FontScale\": 1.4", File.ReadAllText(ConfigFile));
+        Assert.Contains("\"FontScale\": 1.4", Saved());
     }
 
     [Fact]

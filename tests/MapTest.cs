@@ -29,6 +29,13 @@ public abstract class MapTest
     protected static void SetStatic(Type t, string field, object? value) =>
         t.GetField(field, BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, value);
 
+    /// <summary>The config file once the delayed save has written it (a busy machine may run the timer late).</summary>
+    protected static string Saved()
+    {
+        for (var i = 0; i < 100 && !File.Exists(ConfigFile); i++) Thread.Sleep(50);
+        return File.ReadAllText(ConfigFile);
+    }
+
     protected static void Do(params string[] lines)
     {
         foreach (var l in lines) Assert.True(Commands.Run(l), l);

@@ -33,8 +33,8 @@ public class TextTests : MapTest
         Assert.Contains("x1.5", Texts());
         Assert.Equal(TextDrawer.FontFolderPath, OS.ShellOpenRequests[^1]);
         Do("wait 1.3");
-        Assert.Contains("\"FontName\": \"Mono\"", File.ReadAllText(ConfigFile));
-        Assert.Contains("\"FontScale\": 1.5", File.ReadAllText(ConfigFile));
+        Assert.Contains("\"FontName\": \"Mono\"", Saved());
+        Assert.Contains("\"FontScale\": 1.5", Saved());
         Do("press ⚙ Keybinds");
         Assert.True(KeyBindUI.IsOpen && !TextInputDialog.IsOpen);
         Do("press Close", "key Enter", "press Cancel");
@@ -91,7 +91,7 @@ public class TextTests : MapTest
         Config.Data.FontScale = 2.9f;
         Do("wheel up ctrl", "wait 1.3");
         Assert.Equal(3f, Config.Data.FontScale, 3);
-        Assert.Contains("\"FontScale\": 3", File.ReadAllText(ConfigFile));
+        Assert.Contains("\"FontScale\": 3", Saved());
         Do("click right");
         Assert.False(DragPlaceHandler.IsActive);
         Assert.Empty(Drawings.Strokes);
