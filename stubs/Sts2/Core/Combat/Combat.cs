@@ -146,7 +146,7 @@ namespace MegaCrit.Sts2.Core.Combat
             await Play(card, target, false);
         }
 
-        /// <summary>A play: the history entry, OnPlay and its replays, then discard or exhaust (a Power leaves the piles), then AfterCardPlayed.</summary>
+        /// <summary>A play: the history entry, OnPlay and its replays, then discard or exhaust, then AfterCardPlayed.</summary>
         internal async Task Play(CardModel card, Creature? target, bool auto)
         {
             var state = State!;
@@ -156,8 +156,7 @@ namespace MegaCrit.Sts2.Core.Combat
             for (var i = 0; i <= card.BaseReplayCount && State == state; i++) await card.Play(Ctx, play);
             card.EnergyCost.ResetThisTurn();
             if (State != state) return;
-            if (card.Type != CardType.Power)
-                state.Piles(card.Owner!)[card.Keywords.Contains(CardKeyword.Exhaust) ? PileType.Exhaust : PileType.Discard].List.Add(card);
+            state.Piles(card.Owner!)[card.Keywords.Contains(CardKeyword.Exhaust) ? PileType.Exhaust : PileType.Discard].List.Add(card);
             await Hook.Each(state, m => m.AfterCardPlayed(Ctx, play));
             await CheckEnd();
         }
