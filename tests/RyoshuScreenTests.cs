@@ -52,6 +52,8 @@ public class RyoshuScreenTests
         Assert.Same(R.IconTexture, AssetCache.Instance.LoadAsset("res://images/ui/top_panel/character_icon_ryoshu.png"));
         Assert.Equal("res://images/powers/bleedpower.png", ((Texture2D)AssetCache.Instance.LoadAsset("res://images/powers/bleedpower.png")!).SourcePath);
         Assert.Null(AssetCache.Instance.LoadAsset("res://images/ryoshu/none.png"));
+        var relic = ModelDb.Relic<Nebulizer>();
+        Assert.Equal(("res://images/relics/nebulizer.png", "res://images/relics/outline/nebulizer.png"), (relic.Icon!.SourcePath, relic.IconOutline!.SourcePath));
     }
 
     [Fact]

@@ -33,7 +33,7 @@ namespace MegaCrit.Sts2.Core.Models.Monsters
     public class MonsterModel(string name, int attackDamage)
     {
         public string Name { get; } = name;
-        public int AttackDamage { get; } = attackDamage;
+        public int AttackDamage { get; set; } = attackDamage;
         public bool IntendsToAttack => AttackDamage > 0;
     }
 }

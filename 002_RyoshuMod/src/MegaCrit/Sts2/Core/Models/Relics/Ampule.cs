@@ -5,10 +5,11 @@ using MegaCrit.Sts2.Core.Commands;
 using MegaCrit.Sts2.Core.Entities.Relics;
 using MegaCrit.Sts2.Core.Localization.DynamicVars;
 using MegaCrit.Sts2.Core.ValueProps;
+using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class Ampule : RelicModel
+public sealed class Ampule() : RyoshuRelic("ampule")
 {
     public override RelicRarity Rarity => RelicRarity.Common;
 

@@ -9,7 +9,7 @@ using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class ClearMirrorCalmWater : RelicModel
+public sealed class ClearMirrorCalmWater() : RyoshuRelic("clearmirrorcalmwater")
 {
     public override RelicRarity Rarity => RelicRarity.Rare;
 

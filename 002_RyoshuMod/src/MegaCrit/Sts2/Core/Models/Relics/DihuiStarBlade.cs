@@ -8,7 +8,7 @@ using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class DihuiStarBlade : RelicModel
+public sealed class DihuiStarBlade() : RyoshuRelic("dihuistarblade")
 {
     public override RelicRarity Rarity => RelicRarity.Rare;
 

@@ -13,7 +13,7 @@ using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class Laevatain : RelicModel
+public sealed class Laevatain() : RyoshuRelic("laevatain")
 {
     private bool _usedThisTurn;
     public override RelicRarity Rarity => RelicRarity.Event;

@@ -8,7 +8,7 @@ using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class Nebulizer : RelicModel
+public sealed class Nebulizer() : RyoshuRelic("nebulizer")
 {
     public override RelicRarity Rarity => RelicRarity.Common;
 

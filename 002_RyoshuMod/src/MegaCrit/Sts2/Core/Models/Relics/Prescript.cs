@@ -11,7 +11,7 @@ using MegaCrit.Sts2.Core.Models.Cards;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class Prescript : RelicModel
+public sealed class Prescript() : RyoshuMod.RyoshuRelic("prescript")
 {
     public override RelicRarity Rarity => RelicRarity.Common;
 

@@ -15,7 +15,7 @@ using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class RedStainedGossypium : RelicModel
+public sealed class RedStainedGossypium() : RyoshuRelic("redstainedgossypium")
 {
     public override RelicRarity Rarity => RelicRarity.Uncommon;
 

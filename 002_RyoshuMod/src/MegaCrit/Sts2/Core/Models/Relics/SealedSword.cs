@@ -11,7 +11,7 @@ using MegaCrit.Sts2.Core.ValueProps;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class SealedSword : RelicModel
+public sealed class SealedSword() : RyoshuMod.RyoshuRelic("sealedsword")
 {
     private const string _elitesKey = "Elites";
     private int _elitesDefeated;

@@ -10,7 +10,7 @@ using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class SmokesAndWires : RelicModel
+public sealed class SmokesAndWires() : RyoshuRelic("smokesandwires")
 {
     public override RelicRarity Rarity => RelicRarity.Shop;
 

@@ -11,7 +11,7 @@ using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class TianshaStarBladeArayashiki : RelicModel
+public sealed class TianshaStarBladeArayashiki() : RyoshuRelic("tianshastarbladearayashiki")
 {
     private bool _usedThisCombat;
     public override RelicRarity Rarity => RelicRarity.Starter;

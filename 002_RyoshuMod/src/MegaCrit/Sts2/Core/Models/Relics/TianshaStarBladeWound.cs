@@ -10,7 +10,7 @@ using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class TianshaStarBladeWound : RelicModel
+public sealed class TianshaStarBladeWound() : RyoshuRelic("tianshastarbladewound")
 {
     private bool _usedThisCombat;
     public override RelicRarity Rarity => RelicRarity.Starter;

@@ -14,7 +14,7 @@ using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class Veil : RelicModel
+public sealed class Veil() : RyoshuRelic("veil")
 {
     private bool _isActivating;
     private int _mugaApplied;

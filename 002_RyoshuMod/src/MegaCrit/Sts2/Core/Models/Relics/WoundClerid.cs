@@ -12,7 +12,7 @@ using RyoshuMod;
 
 namespace MegaCrit.Sts2.Core.Models.Relics;
 
-public sealed class WoundClerid : RelicModel
+public sealed class WoundClerid() : RyoshuRelic("woundclerid")
 {
     public override RelicRarity Rarity => RelicRarity.Common;
 
