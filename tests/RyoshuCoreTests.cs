@@ -24,6 +24,12 @@ public class RyoshuCoreTests : RyoshuTest
         Assert.Equal((75, 99, 12), (Me.Creature.CurrentHp, Me.Gold, Me.Deck.Cards.Count));
         Assert.Equal(5, Me.Deck.Cards.Count(c => c is RyoshuStrike));
         Assert.IsType<TianshaStarBladeArayashiki>(Assert.Single(Me.Relics));
+        var ch = Me.Character;
+        Assert.Equal((typeof(RyoshuCardPool), typeof(RyoshuRelicPool), typeof(RyoshuPotionPool)), (ch.CardPool.GetType(), ch.RelicPool.GetType(), ch.PotionPool.GetType()));
+        Fight();
+        Do("play RyoshuDefend", "play RyoshuStrike");
+        Assert.Equal(["idle_loop", "cast", "idle_loop"], Me.Creature.Animator!.Sprite.GetAnimationState().Played.Take(3));
+        Assert.StartsWith("attack", Me.Creature.Animator.Sprite.GetAnimationState().Played[3]);
     }
 
     [Fact]

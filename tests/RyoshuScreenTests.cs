@@ -65,7 +65,7 @@ public class RyoshuScreenTests
         var filter = library.CardPoolFilters[R];
         Assert.Equal("res://images/ui/top_panel/character_icon_ryoshu.png", filter.Icon!.SourcePath);
         filter.Toggle();
-        Assert.Equal(ModelDb.CardPool<RyoshuCardPool>().AllCards.Except(ModelDb.CardPool<EgoCardPool>().AllCards), library.ShownCards.Select(c => c.Model));
+        Assert.Equal(ModelDb.CardPool<RyoshuCardPool>().AllCards.Distinct().OrderBy(c => c.Id.Entry), library.ShownCards.Select(c => c.Model!).OrderBy(c => c.Id.Entry));
     }
 
     [Fact]

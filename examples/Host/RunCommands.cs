@@ -69,6 +69,7 @@ public static partial class Commands
         Console.WriteLine($"relics: {string.Join(", ", Me.Relics.Select(r => r.Id.Entry))}");
         Console.WriteLine($"top panel icon: {Tex(((Godot.TextureRect)character.Icon).Texture)}, outline {Tex(character.IconOutlineTexture)}");
         Console.WriteLine($"potions: {string.Join(", ", character.PotionPool.AllPotions.Select(p => p.Id.Entry))}");
+        Console.WriteLine($"pools: {character.CardPool.GetType().Name}, {character.RelicPool.GetType().Name}, {character.PotionPool.GetType().Name}");
     }
 
     /// <summary>combat [n] [hp] [elite]: a combat against n training dummies that attack each turn.</summary>
@@ -86,6 +87,7 @@ public static partial class Commands
         var me = Me.Creature;
         Console.WriteLine($"{Me.Character.Id.Entry} HP {me.CurrentHp}/{me.MaxHp} block {me.Block} energy {Me.Energy}/{Me.MaxEnergy} gold {Me.Gold}");
         Console.WriteLine($"  powers: {Powers(me)}");
+        if (me.Animator != null) Console.WriteLine($"  animations: {string.Join(", ", me.Animator.Sprite.GetAnimationState().Played.TakeLast(4))}");
         Console.WriteLine($"  relics: {string.Join(", ", Me.Relics.Select(r => r.Id.Entry + (r.ShowCounter ? $" [{r.DisplayAmount}]" : "")))}");
         if (Cm.State is not { } state) { Console.WriteLine("not in combat"); return; }
         var i = 0;

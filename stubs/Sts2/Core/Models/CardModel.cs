@@ -93,8 +93,8 @@ namespace MegaCrit.Sts2.Core.Models
         public bool ShouldGlowGold => ShouldGlowGoldInternal;
         protected IHoverTip EnergyHoverTip => new ModelHoverTip(new("static_hover_tips", "ENERGY.title"), () => new("static_hover_tips", "ENERGY.description"));
 
-        /// <summary>The pool that lists this card.</summary>
-        public virtual CardPoolModel Pool => ModelDb.AllCardPools.FirstOrDefault(p => p.AllCards.Any(c => c.GetType() == GetType()))
+        /// <summary>The pool that lists this card: a character's card pool first, then any other.</summary>
+        public virtual CardPoolModel Pool => ModelDb.AllCharacters.Select(ch => ch.CardPool).Concat(ModelDb.AllCardPools).FirstOrDefault(p => p.AllCards.Any(c => c.GetType() == GetType()))
             ?? throw new InvalidOperationException($"{Id} is in no pool.");
 
         public virtual string PortraitPath => $"res://images/packed/card_portraits/{Pool.Title}/{Id.Entry.ToLowerInvariant()}.png";
