@@ -147,6 +147,8 @@ namespace MegaCrit.Sts2.Core.Models.Characters
     public abstract class BasicCharacter : CharacterModel
     {
         public override CharacterGender Gender => CharacterGender.Neutral;
+        public override Color NameColor => new(1, 1, 1);
+        public override int StartingHp => 50;
         public override int StartingGold => 99;
         public override CardPoolModel CardPool => ModelDb.CardPool<BasicCardPool>();
         public override PotionPoolModel PotionPool => ModelDb.PotionPool<BasicPotionPool>();
@@ -155,17 +157,9 @@ namespace MegaCrit.Sts2.Core.Models.Characters
         public override IReadOnlyList<RelicModel> StartingRelics => [];
     }
 
-    public sealed class Ironclad : BasicCharacter
-    {
-        public override Color NameColor => new("D62000");
-        public override int StartingHp => 80;
-    }
+    public sealed class Ironclad : BasicCharacter { }
 
-    public sealed class Defect : BasicCharacter
-    {
-        public override Color NameColor => new("3EB2FF");
-        public override int StartingHp => 75;
-    }
+    public sealed class Defect : BasicCharacter { }
 
     public sealed class BasicCardPool : CardPoolModel
     {
