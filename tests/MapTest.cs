@@ -41,8 +41,7 @@ public abstract class MapTest
         foreach (var l in lines) Assert.True(Commands.Run(l), l);
     }
 
-    protected static IEnumerable<Node> All(Node n) => n.GetChildren().SelectMany(c => All(c).Prepend(c));
-    protected static IEnumerable<T> Shown<T>() where T : CanvasItem => All(Commands.Root).OfType<T>().Where(c => c.IsVisibleInTree());
+    protected static IEnumerable<T> Shown<T>() where T : CanvasItem => Commands.Nodes(Commands.Root).OfType<T>().Where(c => c.IsVisibleInTree());
     protected static string[] Texts() => Shown<Label>().Select(l => l.Text).Concat(Shown<Button>().Select(b => b.Text)).ToArray();
     protected static NMapDrawings Drawings => Shown<NMapDrawings>().Single();
 }

@@ -9,7 +9,7 @@ public static partial class Commands
 {
     private static NMapScreen? _map;
 
-    private static IEnumerable<Node> Nodes(Node n) => n.GetChildren().SelectMany(c => Nodes(c).Prepend(c));
+    public static IEnumerable<Node> Nodes(Node n) => n.GetChildren().SelectMany(c => Nodes(c).Prepend(c));
     private static T Visible<T>(Func<T, bool>? match = null) where T : CanvasItem =>
         Nodes(Root).OfType<T>().LastOrDefault(c => c.IsVisibleInTree() && (match == null || match(c)))
         ?? throw new InvalidOperationException($"no visible {typeof(T).Name}");

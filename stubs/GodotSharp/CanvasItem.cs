@@ -26,8 +26,6 @@ public partial class CanvasItem : Node
 
     public virtual void _Draw() { }
     public void QueueRedraw() => _redraw = true;
-    public void Show() => Visible = true;
-    public void Hide() => Visible = false;
 
     public bool IsVisibleInTree()
     {

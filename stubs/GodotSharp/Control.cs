@@ -106,7 +106,6 @@ public partial class Control : CanvasItem
     }
 
     public bool HasFocus() => GetViewport()?.GuiGetFocusOwner() == this;
-    public void AcceptEvent() => GetViewport()?.SetInputAsHandled();
 
     /// <summary>Delivers a GUI event; true when the control used it.</summary>
     internal virtual bool HandleGuiEvent(InputEvent @event)
@@ -285,7 +284,6 @@ public partial class TextEdit : Control
     public string GetLine(int line) => _text.Split('\n')[line];
     public int GetCaretLine() => _line;
     public int GetCaretColumn() => _column;
-    public void SetCaretLine(int line) => _line = Math.Clamp(line, 0, GetLineCount() - 1);
     public void SetCaretColumn(int column) => _column = Math.Clamp(column, 0, GetLine(_line).Length);
 
     private int CaretIndex() => _text.Split('\n').Take(_line).Sum(l => l.Length + 1) + _column;

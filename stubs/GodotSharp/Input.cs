@@ -14,16 +14,12 @@ public enum Key : long
     F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
 }
 
-public partial class InputEvent : Resource
-{
-    public bool IsPressed() => this switch { InputEventKey k => k.Pressed, InputEventMouseButton m => m.Pressed, _ => false };
-}
+public partial class InputEvent : Resource { }
 
 public partial class InputEventWithModifiers : InputEvent
 {
     public bool ShiftPressed { get; set; }
     public bool CtrlPressed { get; set; }
-    public bool AltPressed { get; set; }
 }
 
 public partial class InputEventKey : InputEventWithModifiers
@@ -31,7 +27,6 @@ public partial class InputEventKey : InputEventWithModifiers
     public bool Pressed { get; set; }
     public Key Keycode { get; set; }
     public long Unicode { get; set; }
-    public bool Echo { get; set; }
 }
 
 public partial class InputEventMouse : InputEventWithModifiers

@@ -63,7 +63,6 @@ public partial class Node : GodotObject
     public bool IsInsideTree() => _tree != null;
     public Node? GetParent() => _parent;
     public T? GetParent<T>() where T : class => _parent as T;
-    public int GetChildCount() => _children.Count;
     public Node GetChild(int idx) => _children[idx < 0 ? _children.Count + idx : idx];
     public T GetChild<T>(int idx) where T : class => (T)(object)GetChild(idx);
     public Godot.Collections.Array<Node> GetChildren() { var a = new Godot.Collections.Array<Node>(); a.AddRange(_children); return a; }
@@ -169,9 +168,7 @@ public partial class Viewport : Node
     internal Control? FocusOwner;
 
     public void SetInputAsHandled() => _handled = true;
-    public bool IsInputHandled() => _handled;
     public Vector2 GetMousePosition() => _mouse;
-    public Rect2 GetVisibleRect() => new(Vector2.Zero, ScreenSize);
     public Control? GuiGetFocusOwner() => FocusOwner != null && IsInstanceValid(FocusOwner) ? FocusOwner : null;
 
     /// <summary>Sends an event the engine's way: _Input, the GUI, then _UnhandledKeyInput and _UnhandledInput.</summary>

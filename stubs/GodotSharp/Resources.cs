@@ -80,5 +80,4 @@ public static partial class GD
     public static T? Load<T>(string path) where T : class => ResourceLoader.Load(path) as T;
     public static void Print(params object[] what) => Console.WriteLine(string.Concat(what));
     public static void PushError(params object[] what) => Console.Error.WriteLine("ERROR: " + string.Concat(what));
-    public static void PushWarning(params object[] what) => Console.Error.WriteLine("WARNING: " + string.Concat(what));
 }

@@ -24,7 +24,6 @@ public partial class Tween : RefCounted
     internal Tween(Node bound) { _bound = bound; }
 
     public bool IsValid() => !_killed && _index < _steps.Count && IsInstanceValid(_bound);
-    public bool IsRunning() => IsValid();
     public void Kill() => _killed = true;
 
     public Tweener TweenInterval(double time) => Add(new Step { Duration = time });

@@ -143,15 +143,15 @@ namespace MegaCrit.Sts2.Core.Combat
             if (card.EnergyCost.Current > Player!.Energy) throw new InvalidOperationException("Not enough energy.");
             if (card.TargetType == TargetType.AnyEnemy && target is not { IsAlive: true, Side: CombatSide.Enemy }) throw new InvalidOperationException("It needs an enemy target.");
             Player.Energy -= card.EnergyCost.Current;
-            await Play(card, target, false);
+            await Play(card, target);
         }
 
         /// <summary>A play: the history entry, OnPlay and its replays, then discard or exhaust, then AfterCardPlayed.</summary>
-        internal async Task Play(CardModel card, Creature? target, bool auto)
+        internal async Task Play(CardModel card, Creature? target)
         {
             var state = State!;
             foreach (var pile in state.Piles(card.Owner!).Values) pile.List.Remove(card);
-            var play = new CardPlay(card, target, auto);
+            var play = new CardPlay(card, target);
             History.Plays.Add(new CardPlayStartedEntry(play, state, state.RoundNumber));
             for (var i = 0; i <= card.BaseReplayCount && State == state; i++) await card.Play(Ctx, play);
             card.EnergyCost.ResetThisTurn();

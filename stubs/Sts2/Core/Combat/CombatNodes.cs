@@ -49,14 +49,12 @@ namespace MegaCrit.Sts2.Core.Nodes.Vfx
     public partial class NSmokePuffVfx : NCreatureVfx
     {
         public enum SmokePuffColor { White, Green, Purple }
-        public SmokePuffColor Color { get; private set; }
-        public static NSmokePuffVfx Create(Creature target, SmokePuffColor color) { var v = Make<NSmokePuffVfx>(target); v.Color = color; return v; }
+        public static NSmokePuffVfx Create(Creature target, SmokePuffColor color) => Make<NSmokePuffVfx>(target);
     }
 
     public partial class NGaseousImpactVfx : NCreatureVfx
     {
-        public Color Tint { get; private set; }
-        public static NGaseousImpactVfx Create(Creature target, Color tint) { var v = Make<NGaseousImpactVfx>(target); v.Tint = tint; return v; }
+        public static NGaseousImpactVfx Create(Creature target, Color tint) => Make<NGaseousImpactVfx>(target);
     }
 }
 

@@ -225,7 +225,7 @@ namespace MegaCrit.Sts2.Core.Commands
 
         /// <summary>Plays the card without paying its cost, even an Unplayable one.</summary>
         public static Task AutoPlay(PlayerChoiceContext choiceContext, CardModel card, Creature? target, AutoPlayType type = AutoPlayType.Default, bool skipXCapture = false, bool queueForLater = false) =>
-            CombatManager.Instance.Play(card, target, true);
+            CombatManager.Instance.Play(card, target);
     }
 
     public static class CardSelectCmd

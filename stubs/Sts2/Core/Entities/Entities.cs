@@ -61,10 +61,7 @@ namespace MegaCrit.Sts2.Core.Entities.Creatures
         public bool HasPower<T>() where T : PowerModel => GetPower<T>() != null;
     }
 
-    public record DamageResult(Creature Target, int TotalDamage, int BlockedDamage, int UnblockedDamage)
-    {
-        public bool WasTargetKilled => Target.IsDead;
-    }
+    public record DamageResult(Creature Target, int TotalDamage, int BlockedDamage, int UnblockedDamage);
 }
 
 namespace MegaCrit.Sts2.Core.Entities.Players

@@ -37,11 +37,10 @@ namespace MegaCrit.Sts2.Core.Entities.Cards
             : player.Creature.CombatState?.Piles(player)[type] ?? throw new InvalidOperationException("Not in combat.");
     }
 
-    public sealed class CardPlay(CardModel card, Creature? target, bool isAutoPlay)
+    public sealed class CardPlay(CardModel card, Creature? target)
     {
         public CardModel Card { get; } = card;
         public Creature? Target { get; } = target;
-        public bool IsAutoPlay { get; } = isAutoPlay;
     }
 
     public class CardEnergyCost(int canonical)
@@ -83,14 +82,12 @@ namespace MegaCrit.Sts2.Core.Models
 
         protected virtual HashSet<CardTag> CanonicalTags => [];
         public virtual IEnumerable<CardKeyword> CanonicalKeywords => [];
-        public IReadOnlySet<CardTag> Tags => CanonicalTags;
         private HashSet<CardKeyword>? _keywords;
         public IReadOnlySet<CardKeyword> Keywords => _keywords ??= new(CanonicalKeywords);
         public void AddKeyword(CardKeyword keyword) => ((HashSet<CardKeyword>)Keywords).Add(keyword);
         public void RemoveKeyword(CardKeyword keyword) => ((HashSet<CardKeyword>)Keywords).Remove(keyword);
 
         protected virtual bool ShouldGlowGoldInternal => false;
-        public bool ShouldGlowGold => ShouldGlowGoldInternal;
         protected IHoverTip EnergyHoverTip => new ModelHoverTip(new("static_hover_tips", "ENERGY.title"), () => new("static_hover_tips", "ENERGY.description"));
 
         /// <summary>The pool that lists this card: a character's card pool first, then any other.</summary>

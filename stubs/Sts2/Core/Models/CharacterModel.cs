@@ -86,7 +86,6 @@ namespace MegaCrit.Sts2.Core.Models
     {
         public abstract CharacterGender Gender { get; }
         protected virtual CharacterModel? UnlocksAfterRunAs => null;
-        public CharacterModel? UnlocksAfter => UnlocksAfterRunAs;
         public abstract Color NameColor { get; }
         public abstract int StartingHp { get; }
         public abstract int StartingGold { get; }
@@ -107,7 +106,6 @@ namespace MegaCrit.Sts2.Core.Models
         protected virtual string CharacterSelectIconPath => $"res://images/packed/character_select/char_select_{Lower}.png";
         protected virtual string CharacterSelectLockedIconPath => $"res://images/packed/character_select/char_select_{Lower}_locked.png";
         protected virtual string MapMarkerPath => $"res://images/packed/map/icons/map_marker_{Lower}.png";
-        public string MapMarker => MapMarkerPath;
         public virtual string CharacterSelectSfx => $"event:/sfx/characters/{Lower}/{Lower}_select";
         public virtual string CharacterTransitionSfx => $"event:/sfx/characters/{Lower}/{Lower}_transition";
         public virtual List<string> GetArchitectAttackVfx() => ["vfx/vfx_attack_slash"];

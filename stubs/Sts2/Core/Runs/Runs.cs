@@ -65,7 +65,6 @@ namespace MegaCrit.Sts2.Core.Runs
 {
     public class RunState(string seed)
     {
-        public string Seed { get; } = seed;
         public RunRngSet Rng { get; } = new(seed);
         public List<Player> Players { get; } = new();
         public CardMultiplayerConstraint CardMultiplayerConstraint => CardMultiplayerConstraint.None;
