@@ -102,6 +102,16 @@ public class RyoshuCoreTests : RyoshuTest
     }
 
     [Fact]
+    public void APlayedPowerCardLeavesThePiles()
+    {
+        Fight();
+        Do("card PungentSmell");
+        var card = Hand[^1];
+        Do("play PungentSmell", "end");
+        Assert.DoesNotContain(new[] { PileType.Hand, PileType.Draw, PileType.Discard, PileType.Exhaust }, t => Pile(t).Contains(card));
+    }
+
+    [Fact]
     public void PoiseFrom20CritsThenHalvesAndTellsCriticalRhythm()
     {
         Fight();

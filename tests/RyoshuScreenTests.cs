@@ -62,6 +62,7 @@ public class RyoshuScreenTests
         Do("library", "library");
         var library = Commands.Root.GetChildren().OfType<NCardLibrary>().Single();
         Assert.Equal(3, library.CardPoolFilters.Values.Distinct().Count());
+        Assert.Contains(Path.Combine("stubs", "Sts2", "res"), ProjectSettings.GlobalizePath("res://scenes/screens/card_library/library_pool_toggle.tscn"));
         var filter = library.CardPoolFilters[R];
         Assert.Equal("res://images/ui/top_panel/character_icon_ryoshu.png", filter.Icon!.SourcePath);
         filter.Toggle();

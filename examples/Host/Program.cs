@@ -1,4 +1,4 @@
-// The example host: plays the game's part. It mounts the add-ons' res/ folders, calls each add-on's
+// The example host: plays the game's part. It mounts the game's and the add-ons' res/ folders, calls each add-on's
 // [ModInitializer] as the game's loader does, then runs one command a line from standard input.
 using System.Reflection;
 using Godot;
@@ -12,6 +12,7 @@ public static partial class Commands
     /// <summary>Add-on assembly name and its folder at the repository root.</summary>
     private static readonly (string Assembly, string Folder)[] AddOns = [("ChatInMap", "001_ChatInMap"), ("RyoshuMod", "002_RyoshuMod")];
     private static bool _loaded;
+    private static int _shellOpensShown;
     public static SceneTree Tree { get; private set; } = null!;
     public static Window Root => Tree.Root;
 
@@ -25,6 +26,7 @@ public static partial class Commands
         OS.SetUserDataDir(userDataDir ?? Environment.GetEnvironmentVariable("HOST_USER_DATA") ?? Path.Combine(Path.GetTempPath(), "addons-host-user"));
         var root = AppContext.BaseDirectory;
         while (root != null && !File.Exists(Path.Combine(root, "AddOns.sln"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+        if (root != null) ProjectSettings.LoadResourcePack(Path.Combine(root, "stubs", "Sts2", "res"));
         foreach (var (name, folder) in AddOns)
         {
             Assembly asm;
@@ -45,6 +47,8 @@ public static partial class Commands
         try { method.Invoke(null, [args]); }
         catch (TargetInvocationException e) { Console.WriteLine($"error: {e.InnerException?.Message}"); }
         Tree.Step(1 / 60.0);
+        foreach (var request in OS.ShellOpenRequests.Skip(_shellOpensShown)) Console.WriteLine($"shell open: {request}");
+        _shellOpensShown = OS.ShellOpenRequests.Count;
         return true;
     }
 

@@ -16,6 +16,7 @@ namespace Host;
 public static partial class Commands
 {
     private static Task? _action;
+    private static bool _inCombat;
     private static (CardSelectionRequest Request, TaskCompletionSource<IReadOnlyList<CardModel>> Answer)? _selection;
     private static CombatManager Cm => CombatManager.Instance;
     private static Player Me => RunManager.Instance.State?.Players[0] ?? throw new InvalidOperationException("no run: use run <Character>");
@@ -44,8 +45,9 @@ public static partial class Commands
         if (!_action!.IsCompleted) return;
         var done = _action;
         _action = null;
-        if (Cm.State == null && Cm.LastCombatWon is { } won && RunManager.Instance.State != null)
+        if (_inCombat && Cm.State == null && Cm.LastCombatWon is { } won && RunManager.Instance.State != null)
             Console.WriteLine(won ? "combat won" : "combat lost");
+        _inCombat = Cm.State != null;
         PrintSounds();
         done.GetAwaiter().GetResult();
     }
@@ -68,18 +70,20 @@ public static partial class Commands
         Console.WriteLine($"deck: {string.Join(", ", Me.Deck.Cards.Select(CardText))}");
         Console.WriteLine($"relics: {string.Join(", ", Me.Relics.Select(r => r.Id.Entry))}");
         Console.WriteLine($"top panel icon: {Tex(((Godot.TextureRect)character.Icon).Texture)}, outline {Tex(character.IconOutlineTexture)}");
-        Console.WriteLine($"potions: {string.Join(", ", character.PotionPool.AllPotions.Select(p => p.Id.Entry))}");
+        Console.WriteLine($"potions: {string.Join(", ", Me.Potions.Select(p => p.Id.Entry))}");
         Console.WriteLine($"pools: {character.CardPool.GetType().Name}, {character.RelicPool.GetType().Name}, {character.PotionPool.GetType().Name}");
     }
 
-    /// <summary>combat [n] [hp] [elite]: a combat against n training dummies that attack each turn.</summary>
+    /// <summary>combat [n] [hp] [attack] [elite]: a combat against n training dummies that attack each turn (attack 0: no attack intent).</summary>
     public static void Combat(string[] a)
     {
         if (Cm.State != null) throw new InvalidOperationException("already in combat");
         var n = a.Length > 0 && int.TryParse(a[0], out var x) ? x : 1;
         var hp = a.Length > 1 && int.TryParse(a[1], out var y) ? y : 40;
+        var attack = a.Length > 2 && int.TryParse(a[2], out var z) ? z : CombatManager.DummyAttack;
         Act(() => CombatManager.Instance.StartCombat(Me, n, hp, a.Contains("elite")));
-        Console.WriteLine($"combat{(a.Contains("elite") ? " (elite)" : "")}: {n} training dummies, {hp} HP each");
+        foreach (var e in Cm.State?.Enemies ?? []) e.Monster!.AttackDamage = attack;
+        Console.WriteLine($"combat{(a.Contains("elite") ? " (elite)" : "")}: {n} training dummies, {hp} HP each, attack {attack}");
     }
 
     public static void State(string[] a)
@@ -93,7 +97,7 @@ public static partial class Commands
         var i = 0;
         foreach (var e in state.Enemies)
         {
-            Console.WriteLine($"enemy {i++} {e.Name} HP {e.CurrentHp}/{e.MaxHp} block {e.Block}{(e.IsDead ? " dead" : $" intent attack {e.Monster!.AttackDamage}")}");
+            Console.WriteLine($"enemy {i++} {e.Name} HP {e.CurrentHp}/{e.MaxHp} block {e.Block}{(e.IsDead ? " dead" : (e.Monster!.IntendsToAttack ? $" intent attack {e.Monster.AttackDamage}" : " intent none"))}");
             Console.WriteLine($"  powers: {Powers(e)}");
         }
         var placed = new NPlayerHand().Arrange(Pile(PileType.Hand).Cards);

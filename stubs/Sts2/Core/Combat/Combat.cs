@@ -99,6 +99,8 @@ namespace MegaCrit.Sts2.Core.Combat
         public const int CardsPerTurn = 5;
         public const int DummyAttack = 6;
         private static readonly PlayerChoiceContext Ctx = new ThrowingPlayerChoiceContext();
+        private int _playsInProgress;
+        private Queue<(CardModel Card, Creature? Target)> _queued = new();
 
         /// <summary>Enters a combat against training dummies, each with the given HP and an attack every turn.</summary>
         public async Task StartCombat(Player player, int enemies, int hp, bool elite)
@@ -108,6 +110,7 @@ namespace MegaCrit.Sts2.Core.Combat
             Player = player;
             History = new CombatHistory();
             LastCombatWon = null;
+            (_playsInProgress, _queued) = (0, new());
             player.RunState.CurrentRoom = room;
             State.CreatureList.Add(player.Creature);
             player.Creature.CombatState = State;
@@ -146,8 +149,25 @@ namespace MegaCrit.Sts2.Core.Combat
             await Play(card, target);
         }
 
-        /// <summary>A play: the history entry, OnPlay and its replays, then discard or exhaust, then AfterCardPlayed.</summary>
+        /// <summary>Plays the card once the play in progress has ended (its card filed, AfterCardPlayed run), in order; at once when none is.</summary>
+        internal Task PlayLater(CardModel card, Creature? target)
+        {
+            if (_playsInProgress == 0) return Play(card, target);
+            _queued.Enqueue((card, target));
+            return Task.CompletedTask;
+        }
+
+        /// <summary>A play, then the plays queued during it.</summary>
         internal async Task Play(CardModel card, Creature? target)
+        {
+            _playsInProgress++;
+            try { await PlayNow(card, target); }
+            finally { _playsInProgress--; }
+            while (_playsInProgress == 0 && State != null && _queued.TryDequeue(out var next)) await Play(next.Card, next.Target);
+        }
+
+        /// <summary>The history entry, OnPlay and its replays, then discard or exhaust (a Power leaves the piles), then AfterCardPlayed.</summary>
+        private async Task PlayNow(CardModel card, Creature? target)
         {
             var state = State!;
             foreach (var pile in state.Piles(card.Owner!).Values) pile.List.Remove(card);
@@ -156,7 +176,8 @@ namespace MegaCrit.Sts2.Core.Combat
             for (var i = 0; i <= card.BaseReplayCount && State == state; i++) await card.Play(Ctx, play);
             card.EnergyCost.ResetThisTurn();
             if (State != state) return;
-            state.Piles(card.Owner!)[card.Keywords.Contains(CardKeyword.Exhaust) ? PileType.Exhaust : PileType.Discard].List.Add(card);
+            if (card.Type != CardType.Power)
+                state.Piles(card.Owner!)[card.Keywords.Contains(CardKeyword.Exhaust) ? PileType.Exhaust : PileType.Discard].List.Add(card);
             await Hook.Each(state, m => m.AfterCardPlayed(Ctx, play));
             await CheckEnd();
         }
@@ -180,7 +201,7 @@ namespace MegaCrit.Sts2.Core.Combat
             foreach (var e in state.HittableEnemies) e.Block = 0;
             await Hook.Each(state, m => m.AfterSideTurnStart(CombatSide.Enemy, state));
             foreach (var e in state.HittableEnemies.ToList())
-                if (Player!.Creature.IsAlive && e.IsAlive)
+                if (Player!.Creature.IsAlive && e.IsAlive && e.Monster!.IntendsToAttack)
                     await DamageCmd.Attack(e.Monster!.AttackDamage).FromMonster(e).Targeting(Player.Creature).WithAttackerAnim("Attack", 0f).Execute(Ctx);
             await Hook.Each(state, m => m.AfterTurnEnd(Ctx, CombatSide.Enemy));
             if (!await CheckEnd()) await StartPlayerTurn();

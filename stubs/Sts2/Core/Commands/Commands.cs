@@ -223,9 +223,9 @@ namespace MegaCrit.Sts2.Core.Commands
 
         public static void Upgrade(CardModel card, CardPreviewStyle style = CardPreviewStyle.None) => card.Upgrade();
 
-        /// <summary>Plays the card without paying its cost, even an Unplayable one.</summary>
+        /// <summary>Plays the card without paying its cost, even an Unplayable one; queued for later, after the play in progress.</summary>
         public static Task AutoPlay(PlayerChoiceContext choiceContext, CardModel card, Creature? target, AutoPlayType type = AutoPlayType.Default, bool skipXCapture = false, bool queueForLater = false) =>
-            CombatManager.Instance.Play(card, target);
+            queueForLater ? CombatManager.Instance.PlayLater(card, target) : CombatManager.Instance.Play(card, target);
     }
 
     public static class CardSelectCmd

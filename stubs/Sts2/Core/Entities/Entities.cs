@@ -88,6 +88,7 @@ namespace MegaCrit.Sts2.Core.Entities.Players
         public CardPile Deck { get; } = new(PileType.Deck);
         internal readonly List<RelicModel> RelicList = new();
         public IReadOnlyList<RelicModel> Relics => RelicList;
+        public List<PotionModel> Potions { get; } = new();
     }
 }
 

@@ -52,8 +52,9 @@ public partial class NCardLibrary : Control
     {
         foreach (var character in new CharacterModel[] { ModelDb.Character<Ironclad>(), ModelDb.Character<Defect>() })
         {
-            var filter = new NCardPoolFilter { Name = character.Id.Entry + "Pool" };
-            filter.AddChild(new TextureRect { Name = "Image", Texture = character.IconTexture });
+            var filter = GD.Load<PackedScene>("res://scenes/screens/card_library/library_pool_toggle.tscn").Instantiate<NCardPoolFilter>();
+            filter.Name = character.Id.Entry + "Pool";
+            filter.GetNode<TextureRect>("Image").Texture = character.IconTexture;
             _filters.AddChild(filter);
             _cardPoolFilters[character] = filter;
             var pool = character.CardPool;
