@@ -83,12 +83,6 @@ public partial class Node2D : CanvasItem
     public Vector2 Position { get; set; }
     public Vector2 Scale { get; set; } = Vector2.One;
 
-    public Vector2 GlobalPosition
-    {
-        get => GetGlobalTransform().Origin;
-        set => Position = value - ((GetParent() as CanvasItem)?.GetGlobalTransform().Origin ?? Vector2.Zero);
-    }
-
     public override Transform2D GetGlobalTransform()
     {
         var parent = (GetParent() as CanvasItem)?.GetGlobalTransform() ?? Transform2D.Translated(Vector2.Zero, Vector2.One);

@@ -23,12 +23,12 @@ public partial class StyleBoxFlat : StyleBox
 
 public partial class Control : CanvasItem
 {
-    public enum LayoutPreset { TopLeft, TopRight, BottomLeft, BottomRight, CenterLeft, CenterTop, CenterRight, CenterBottom, Center, LeftWide, TopWide, RightWide, BottomWide, VcenterWide, HcenterWide, FullRect }
+    public enum LayoutPreset { TopLeft, CenterBottom, Center, FullRect }
     public enum GrowDirection { Begin, End, Both }
     [Flags] public enum SizeFlags { ShrinkBegin = 0, Fill = 1, Expand = 2, ExpandFill = 3, ShrinkCenter = 4, ShrinkEnd = 8 }
     public enum MouseFilterEnum { Stop, Pass, Ignore }
     public enum FocusModeEnum { None, Click, All }
-    public enum CursorShape { Arrow, Ibeam, PointingHand, Cross, Wait, Busy, Drag, CanDrop, Forbidden, Vsize, Hsize }
+    public enum CursorShape { Cross = 3 }
 
     private Vector2 _size;
     private LayoutPreset _preset = LayoutPreset.TopLeft;

@@ -15,10 +15,7 @@ public struct Vector2 : IEquatable<Vector2>
     public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.X + b.X, a.Y + b.Y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.X - b.X, a.Y - b.Y);
     public static Vector2 operator *(Vector2 a, float s) => new(a.X * s, a.Y * s);
-    public static Vector2 operator *(float s, Vector2 a) => a * s;
     public static Vector2 operator /(Vector2 a, float s) => new(a.X / s, a.Y / s);
-    public static bool operator ==(Vector2 a, Vector2 b) => a.Equals(b);
-    public static bool operator !=(Vector2 a, Vector2 b) => !a.Equals(b);
     public bool Equals(Vector2 o) => X == o.X && Y == o.Y;
     public override bool Equals(object? o) => o is Vector2 v && Equals(v);
     public override int GetHashCode() => HashCode.Combine(X, Y);
@@ -56,7 +53,7 @@ public struct Transform2D
     public static Vector2 operator *(Transform2D t, Vector2 v) => t.BasisXform(v) + t.Origin;
 }
 
-public struct Color : IEquatable<Color>
+public struct Color
 {
     public float R, G, B, A;
     public Color(float r, float g, float b, float a = 1f) { R = r; G = g; B = b; A = a; }
@@ -68,11 +65,6 @@ public struct Color : IEquatable<Color>
         R = C(0); G = C(2); B = C(4); A = h.Length >= 8 ? C(6) : 1f;
     }
     public static Color Lerp(Color a, Color b, float t) => new(a.R + (b.R - a.R) * t, a.G + (b.G - a.G) * t, a.B + (b.B - a.B) * t, a.A + (b.A - a.A) * t);
-    public bool Equals(Color o) => R == o.R && G == o.G && B == o.B && A == o.A;
-    public override bool Equals(object? o) => o is Color c && Equals(c);
-    public override int GetHashCode() => HashCode.Combine(R, G, B, A);
-    public static bool operator ==(Color a, Color b) => a.Equals(b);
-    public static bool operator !=(Color a, Color b) => !a.Equals(b);
     public override string ToString() => string.Create(CultureInfo.InvariantCulture, $"({R:0.##}, {G:0.##}, {B:0.##}, {A:0.##})");
 }
 

@@ -4,9 +4,9 @@ using System.Reflection;
 namespace Godot;
 
 [AttributeUsage(AttributeTargets.Class)]
-public sealed class ScriptPathAttribute(string path) : Attribute
+public sealed class ScriptPathAttribute : Attribute
 {
-    public string Path { get; } = path;
+    public ScriptPathAttribute(string path) { }
 }
 
 public partial class GodotObject
@@ -52,7 +52,6 @@ public partial class Node : GodotObject
     public string Name { get; set; } = "";
 
     public virtual void _Ready() { }
-    public virtual void _EnterTree() { }
     public virtual void _ExitTree() { }
     public virtual void _Process(double delta) { }
     public virtual void _Input(InputEvent @event) { }
@@ -130,7 +129,6 @@ public partial class Node : GodotObject
     internal void Enter(SceneTree tree)
     {
         _tree = tree;
-        _EnterTree();
         foreach (var c in _children.ToList()) c.Enter(tree);
         if (!_readied && _tree != null)
         {
@@ -254,8 +252,6 @@ public partial class SceneTree : MainLoop
     internal readonly List<Tween> Tweens = new();
 
     public Window Root { get; }
-    /// <summary>Game time in seconds, advanced by Step.</summary>
-    public double Time { get; private set; }
 
     public SceneTree()
     {
@@ -274,7 +270,6 @@ public partial class SceneTree : MainLoop
     /// <summary>One frame: deferred calls, tweens, _Process, redraws, queued frees.</summary>
     public void Step(double delta)
     {
-        Time += delta;
         while (Deferred.Count > 0) Deferred.Dequeue()();
         foreach (var t in Tweens.ToList()) t.Advance(delta);
         Tweens.RemoveAll(t => !t.IsValid());

@@ -40,8 +40,8 @@ public partial class ImageTexture : Texture2D
 
 public partial class TextureRect : Control
 {
-    public enum ExpandModeEnum { KeepSize, IgnoreSize, FitWidth, FitWidthProportional, FitHeight, FitHeightProportional }
-    public enum StretchModeEnum { Scale, Tile, Keep, KeepCentered, KeepAspect, KeepAspectCentered, KeepAspectCovered }
+    public enum ExpandModeEnum { IgnoreSize = 1 }
+    public enum StretchModeEnum { KeepAspectCentered = 5 }
 
     public Texture2D? Texture { get; set; }
     public ExpandModeEnum ExpandMode { get; set; }

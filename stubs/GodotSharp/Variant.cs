@@ -7,12 +7,7 @@ namespace Godot
         public Variant(object? obj) { Obj = obj; }
         public T As<T>() => Obj is T t ? t : (T)Convert.ChangeType(Obj!, typeof(T));
         public static implicit operator Variant(bool v) => new(v);
-        public static implicit operator Variant(int v) => new(v);
-        public static implicit operator Variant(long v) => new(v);
-        public static implicit operator Variant(float v) => new(v);
-        public static implicit operator Variant(double v) => new(v);
         public static implicit operator Variant(string v) => new(v);
-        public static implicit operator Variant(Vector2 v) => new(v);
         public static implicit operator Variant(Color v) => new(v);
         public static implicit operator Variant(Vector3[] v) => new(v);
         public static implicit operator Variant(int[] v) => new(v);

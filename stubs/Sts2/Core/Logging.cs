@@ -1,7 +1,7 @@
 // Stand-in for the game's API: the log that add-ons write to.
 namespace MegaCrit.Sts2.Core.Logging;
 
-public enum LogType { Generic, Network, Actions, GameSync, VisualSync }
+public enum LogType { Generic }
 
 public enum LogLevel { Debug, Info, Warn, Error }
 
@@ -18,19 +18,15 @@ public static class Log
         LineAdded?.Invoke(line);
     }
 
-    public static void Debug(string message) => Write(LogLevel.Debug, null, message);
     public static void Info(string message) => Write(LogLevel.Info, null, message);
     public static void Info(string message, int level) => Info(message);
-    public static void Warn(string message) => Write(LogLevel.Warn, null, message);
     public static void Error(string message) => Write(LogLevel.Error, null, message);
 }
 
-public class Logger(string name, LogType type)
+public class Logger
 {
-    public string Name { get; } = name;
-    public LogType Type { get; } = type;
-    public void Debug(string message) => Log.Write(LogLevel.Debug, Name, message);
+    public Logger(string name, LogType type) => Name = name;
+    public string Name { get; }
     public void Info(string message) => Log.Write(LogLevel.Info, Name, message);
     public void Warn(string message) => Log.Write(LogLevel.Warn, Name, message);
-    public void Error(string message) => Log.Write(LogLevel.Error, Name, message);
 }

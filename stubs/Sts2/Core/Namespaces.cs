@@ -1,6 +1,5 @@
 // Stand-in for the game's API: namespaces that add-on files import without calling anything in them.
 // C# needs a type in a namespace for a using directive to name it, so each holds one empty marker.
-namespace MegaCrit.Sts2.Core.Nodes { public static class NodesNamespace { } }
 namespace MegaCrit.Sts2.Core.Nodes.GodotExtensions { public static class GodotExtensionsNamespace { } }
 namespace MegaCrit.Sts2.Core.Audio.Debug { public static class DebugNamespace { } }
 namespace MegaCrit.Sts2.Core.Debug { public static class DebugNamespace { } }
@@ -15,7 +14,6 @@ namespace MegaCrit.Sts2.Core.Entities.Rooms { public static class RoomsNamespace
 namespace MegaCrit.Sts2.Core.Entities.UI { public static class UINamespace { } }
 namespace MegaCrit.Sts2.Core.Events { public static class EventsNamespace { } }
 namespace MegaCrit.Sts2.Core.Factories { public static class FactoriesNamespace { } }
-namespace MegaCrit.Sts2.Core.GameActions { public static class GameActionsNamespace { } }
 namespace MegaCrit.Sts2.Core.Hooks { public static class HooksNamespace { } }
 namespace MegaCrit.Sts2.Core.Map { public static class MapNamespace { } }
 namespace MegaCrit.Sts2.Core.Models.Orbs { public static class OrbsNamespace { } }
@@ -49,7 +47,6 @@ namespace MegaCrit.Sts2.Core.Nodes.Rewards.Custom.CrystalSphere { public static 
 namespace MegaCrit.Sts2.Core.Nodes.Rewards.RelicPopup { public static class RelicPopupNamespace { } }
 namespace MegaCrit.Sts2.Core.Nodes.Rooms.Ftue { public static class FtueNamespace { } }
 namespace MegaCrit.Sts2.Core.Nodes.Rooms.Sts2 { public static class Sts2Namespace { } }
-namespace MegaCrit.Sts2.Core.Nodes.Screens { public static class ScreensNamespace { } }
 namespace MegaCrit.Sts2.Core.Nodes.Screens.Capstones { public static class CapstonesNamespace { } }
 namespace MegaCrit.Sts2.Core.Nodes.Screens.CardSelection { public static class CardSelectionNamespace { } }
 namespace MegaCrit.Sts2.Core.Nodes.Screens.CharacterUnlockScreen { public static class CharacterUnlockScreenNamespace { } }

@@ -50,7 +50,7 @@ namespace MegaCrit.Sts2.Core.Combat
         public IEnumerable<Creature> GetOpponentsOf(Creature creature) => CreatureList.Where(c => c.Side != creature.Side);
 
         public Dictionary<PileType, CardPile> Piles(Player player) =>
-            _piles.TryGetValue(player, out var p) ? p : _piles[player] = new[] { PileType.Draw, PileType.Hand, PileType.Discard, PileType.Exhaust }.ToDictionary(t => t, t => new CardPile(t));
+            _piles.TryGetValue(player, out var p) ? p : _piles[player] = new[] { PileType.Draw, PileType.Hand, PileType.Discard, PileType.Exhaust }.ToDictionary(t => t, t => new CardPile());
 
         public T CreateCard<T>(Player owner) where T : CardModel => (T)CreateCard(ModelDb.Card<T>(), owner);
 
@@ -108,12 +108,11 @@ namespace MegaCrit.Sts2.Core.Combat
             Player = player;
             History = new CombatHistory();
             LastCombatWon = null;
-            player.RunState.CurrentRoom = room;
             State.CreatureList.Add(player.Creature);
             player.Creature.CombatState = State;
             player.Creature.Animator = player.Character.GenerateAnimator(new MegaSprite(new Node2D { Name = player.Character.Id.Entry }));
             for (var i = 0; i < enemies; i++)
-                State.CreatureList.Add(new Creature($"TrainingDummy{i}", hp, CombatSide.Enemy, null, new MonsterModel("TrainingDummy", DummyAttack)) { CombatState = State });
+                State.CreatureList.Add(new Creature($"TrainingDummy{i}", hp, CombatSide.Enemy, null, new MonsterModel(DummyAttack)) { CombatState = State });
             var draw = State.Piles(player)[PileType.Draw].List;
             draw.AddRange(player.Deck.Cards.Select(c => State.CreateCard(c, player)));
             player.RunState.Rng.Shuffle.Shuffle(draw);

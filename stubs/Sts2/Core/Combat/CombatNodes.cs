@@ -15,8 +15,7 @@ namespace MegaCrit.Sts2.Core.Nodes
     public partial class NGame : Node
     {
         public static NGame? Instance { get; set; }
-        public List<(ShakeStrength, ShakeDuration, float)> Shakes { get; } = new();
-        public void ScreenShake(ShakeStrength strength, ShakeDuration duration, float angle) => Shakes.Add((strength, duration, angle));
+        public void ScreenShake(ShakeStrength strength, ShakeDuration duration, float angle) { }
     }
 }
 

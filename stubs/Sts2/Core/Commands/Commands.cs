@@ -48,7 +48,6 @@ namespace MegaCrit.Sts2.Core.Commands.Builders
         public string? AttackerAnim { get; private set; }
         public float AttackerAnimDelay { get; private set; }
         public int HitCount { get; private set; } = 1;
-        public List<DamageResult> Results { get; } = new();
 
         public AttackCommand FromCard(CardModel card) { CardSource = card; Attacker = card.Owner?.Creature; return this; }
         public AttackCommand FromMonster(Creature monster) { Attacker = monster; return this; }
@@ -66,7 +65,7 @@ namespace MegaCrit.Sts2.Core.Commands.Builders
             for (var i = 0; i < HitCount && target.IsAlive; i++)
             {
                 if (HitFx != null) VfxCmd.Play(HitFx);
-                Results.Add(await CreatureCmd.Damage(choiceContext, target, Damage, DamageProps, Attacker, CardSource));
+                await CreatureCmd.Damage(choiceContext, target, Damage, DamageProps, Attacker, CardSource);
             }
             await Hook.Each(state, m => m.AfterAttack(this));
             return this;
@@ -87,7 +86,7 @@ namespace MegaCrit.Sts2.Core.Commands
         public static async Task<DamageResult> Damage(PlayerChoiceContext choiceContext, Creature target, decimal amount, ValueProp props, Creature? dealer, CardModel? cardSource = null)
         {
             var state = target.CombatState;
-            if (target.IsDead) return new DamageResult(target, 0, 0, 0);
+            if (target.IsDead) return new DamageResult();
             var listeners = Hook.Listeners(state);
             amount += listeners.Sum(m => m.ModifyDamageAdditive(target, amount, props, dealer, cardSource));
             amount = listeners.Aggregate(amount, (a, m) => a * m.ModifyDamageMultiplicative(target, a, props, dealer, cardSource));
@@ -98,7 +97,7 @@ namespace MegaCrit.Sts2.Core.Commands
             target.CurrentHp -= lost;
             if (target.IsDead) await Die(target);
             else if (lost > 0 && !props.HasFlag(ValueProp.SkipHurtAnim)) await TriggerAnim(target, "Hit", 0f);
-            var result = new DamageResult(target, total, blocked, lost);
+            var result = new DamageResult();
             await Hook.Each(state, m => m.AfterDamageGiven(choiceContext, dealer, result, props, target, cardSource));
             return result;
         }
@@ -282,12 +281,11 @@ namespace MegaCrit.Sts2.Core.Commands
         }
     }
 
-    /// <summary>Effects are recorded, not shown.</summary>
+    /// <summary>Effects are not shown.</summary>
     public static class VfxCmd
     {
-        public static List<string> Played { get; } = new();
-        public static void Play(string path) => Played.Add(path);
-        public static void PlayFullScreenInCombat(string path) => Played.Add(path);
+        public static void Play(string path) { }
+        public static void PlayFullScreenInCombat(string path) { }
     }
 
     /// <summary>Plays a sound event through the audio manager, which records it.</summary>

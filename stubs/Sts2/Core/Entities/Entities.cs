@@ -29,10 +29,9 @@ namespace MegaCrit.Sts2.Core.Unlocks
 
 namespace MegaCrit.Sts2.Core.Models.Monsters
 {
-    /// <summary>A monster's part: its name and the attack it intends each turn.</summary>
-    public class MonsterModel(string name, int attackDamage)
+    /// <summary>A monster's part: the attack it intends each turn.</summary>
+    public class MonsterModel(int attackDamage)
     {
-        public string Name { get; } = name;
         public int AttackDamage { get; set; } = attackDamage;
         public bool IntendsToAttack => AttackDamage > 0;
     }
@@ -61,7 +60,7 @@ namespace MegaCrit.Sts2.Core.Entities.Creatures
         public bool HasPower<T>() where T : PowerModel => GetPower<T>() != null;
     }
 
-    public record DamageResult(Creature Target, int TotalDamage, int BlockedDamage, int UnblockedDamage);
+    public record DamageResult;
 }
 
 namespace MegaCrit.Sts2.Core.Entities.Players
@@ -85,7 +84,7 @@ namespace MegaCrit.Sts2.Core.Entities.Players
         public int Gold { get; set; }
         public int Energy { get; set; }
         public int MaxEnergy => Character.MaxEnergy;
-        public CardPile Deck { get; } = new(PileType.Deck);
+        public CardPile Deck { get; } = new();
         internal readonly List<RelicModel> RelicList = new();
         public IReadOnlyList<RelicModel> Relics => RelicList;
     }
@@ -93,7 +92,7 @@ namespace MegaCrit.Sts2.Core.Entities.Players
 
 namespace MegaCrit.Sts2.Core.Rooms
 {
-    public enum RoomType { Monster, Elite, Boss, Event, Shop, Rest, Treasure }
+    public enum RoomType { Monster, Elite }
 
     public abstract class AbstractRoom
     {

@@ -30,7 +30,6 @@ namespace MegaCrit.Sts2.Core.Models
 
         protected virtual IEnumerable<DynamicVar> CanonicalVars => [];
         protected virtual IEnumerable<IHoverTip> ExtraHoverTips => [];
-        public IEnumerable<IHoverTip> HoverTips => ExtraHoverTips;
         public DynamicVarSet DynamicVars => _vars ??= new DynamicVarSet(CanonicalVars);
 
         protected void AssertMutable()

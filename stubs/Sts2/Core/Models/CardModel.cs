@@ -22,9 +22,8 @@ namespace MegaCrit.Sts2.Core.Entities.Cards
     public enum AutoPlayType { Default }
     public enum CardMultiplayerConstraint { None }
 
-    public class CardPile(PileType type)
+    public class CardPile
     {
-        public PileType Type { get; } = type;
         internal readonly List<CardModel> List = new();
         public IReadOnlyList<CardModel> Cards => List;
     }

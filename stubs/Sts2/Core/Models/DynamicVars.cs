@@ -16,9 +16,9 @@ namespace MegaCrit.Sts2.Core.Localization.DynamicVars
         public DynamicVar Clone() => (DynamicVar)MemberwiseClone();
     }
 
-    public class DamageVar(decimal baseValue, ValueProp props) : DynamicVar("Damage", baseValue)
+    public class DamageVar : DynamicVar
     {
-        public ValueProp Props { get; } = props;
+        public DamageVar(decimal baseValue, ValueProp props) : base("Damage", baseValue) { }
     }
 
     public class BlockVar(decimal baseValue, ValueProp props) : DynamicVar("Block", baseValue)

@@ -26,11 +26,9 @@ namespace MegaCrit.Sts2.Core.Models
         public abstract PowerStackType StackType { get; }
         public int Amount { get; internal set; }
         public Creature Owner { get; internal set; } = null!;
-        public CombatState? CombatState => Owner?.CombatState;
         protected virtual bool IsVisibleInternal => true;
         public bool IsVisible => IsVisibleInternal;
-        public int FlashCount { get; private set; }
-        public void Flash() => FlashCount++;
+        public void Flash() { }
 
         private object? _data;
         protected virtual object InitInternalData() => new();

@@ -30,14 +30,9 @@ namespace MegaCrit.Sts2.Core.Models
         public virtual int DisplayAmount => 0;
         public RelicStatus Status { get; set; }
         public virtual string FlashSfx => "event:/sfx/ui/relic_activate_general";
-        public int FlashCount { get; private set; }
         public event Action? DisplayAmountChanged;
 
-        public void Flash()
-        {
-            FlashCount++;
-            Commands.SfxCmd.Play(FlashSfx);
-        }
+        public void Flash() => Commands.SfxCmd.Play(FlashSfx);
 
         protected void InvokeDisplayAmountChanged() => DisplayAmountChanged?.Invoke();
 

@@ -68,7 +68,6 @@ namespace MegaCrit.Sts2.Core.Runs
         public RunRngSet Rng { get; } = new(seed);
         public List<Player> Players { get; } = new();
         public CardMultiplayerConstraint CardMultiplayerConstraint => CardMultiplayerConstraint.None;
-        public AbstractRoom? CurrentRoom { get; internal set; }
     }
 
     public class ActChangeSynchronizer

@@ -19,7 +19,6 @@ namespace MegaCrit.Sts2.Core.Saves
 
     public class ProgressState
     {
-        public Dictionary<string, int> Wins { get; } = new();
         public Dictionary<string, int> ElitesDefeated { get; } = new();
         public Dictionary<string, int> BossesDefeated { get; } = new();
         public List<string> Epochs { get; } = new();
@@ -53,7 +52,6 @@ namespace MegaCrit.Sts2.Core.Saves.Managers
         public void UpdateAfterRunEnded(Player localPlayer, bool won)
         {
             if (!won) return;
-            Add(State.Wins, Key(localPlayer));
             Add(State.BossesDefeated, Key(localPlayer));
             CheckFifteenElitesDefeatedEpoch(localPlayer);
             CheckFifteenBossesDefeatedEpoch(localPlayer);
