@@ -100,7 +100,7 @@ namespace MegaCrit.Sts2.Core.Combat
         public const int DummyAttack = 6;
         private static readonly PlayerChoiceContext Ctx = new ThrowingPlayerChoiceContext();
         private int _playsInProgress;
-        private Queue<(CardModel Card, Creature? Target)> _queued = new();
+        private readonly Queue<(CardModel Card, Creature? Target)> _queued = new();
 
         /// <summary>Enters a combat against training dummies, each with the given HP and an attack every turn.</summary>
         public async Task StartCombat(Player player, int enemies, int hp, bool elite)
@@ -110,7 +110,8 @@ namespace MegaCrit.Sts2.Core.Combat
             Player = player;
             History = new CombatHistory();
             LastCombatWon = null;
-            (_playsInProgress, _queued) = (0, new());
+            _playsInProgress = 0;
+            _queued.Clear();
             State.CreatureList.Add(player.Creature);
             player.Creature.CombatState = State;
             player.Creature.Animator = player.Character.GenerateAnimator(new MegaSprite(new Node2D { Name = player.Character.Id.Entry }));

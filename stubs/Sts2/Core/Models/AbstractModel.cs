@@ -154,7 +154,6 @@ namespace MegaCrit.Sts2.Core.Models
         public abstract string EnergyColorName { get; }
         public abstract Color LabOutlineColor { get; }
         protected abstract IEnumerable<PotionModel> GenerateAllPotions();
-        public IEnumerable<PotionModel> AllPotions => GenerateAllPotions();
     }
 }
 
