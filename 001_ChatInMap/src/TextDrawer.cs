@@ -54,6 +54,7 @@ public static class TextDrawer
         float lineHeight = FontSize * 1.2f;
         float topY = float.MaxValue;
         float bottomY = float.MinValue;
+        float widestLineX = 0f;
         bool isTtf = false;
         bool orientationResolved = false;
 
@@ -63,6 +64,7 @@ public static class TextDrawer
             char ch = text[i];
             if (ch == '\n' || ch == '\r')
             {
+                widestLineX = Math.Max(widestLineX, cursorX);
                 cursorX = 0f;
                 cursorY += lineHeight;
                 if (ch == '\r' && i + 1 < text.Length && text[i + 1] == '\n') i++;
@@ -152,7 +154,7 @@ public static class TextDrawer
             refactorX += FontSize * 0.5f;
         }
         lineRawWidth = Math.Max(lineRawWidth, refactorX);
-        result.TotalWidth = Math.Max(cursorX, lineRawWidth);
+        result.TotalWidth = Math.Max(Math.Max(widestLineX, cursorX), lineRawWidth);
         result.TotalHeight = bottomY > topY ? bottomY - topY : FontSize;
 
         // Pass 2: shift Y so that topY = 0, then return.
@@ -357,7 +359,7 @@ public static class TextDrawer
         try
         {
             var font = new FontFile();
-            font.LoadDynamicFont(absolutePath);
+            if (font.LoadDynamicFont(absolutePath) != Error.Ok) return null;
             lock (_fontLock) _fontCache[absolutePath] = font;
             return font;
         }

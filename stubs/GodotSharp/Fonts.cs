@@ -15,7 +15,9 @@ public partial class FontFile : Font
 {
     public Error LoadDynamicFont(string path)
     {
-        FontRid = TextServerManager.GetPrimaryInterface().Register(File.ReadAllBytes(path));
+        try { FontRid = TextServerManager.GetPrimaryInterface().Register(File.ReadAllBytes(path)); }
+        catch (Exception e) when (e is IOException or UnauthorizedAccessException) { return Error.FileNotFound; }
+        catch (InvalidDataException) { return Error.Failed; }
         return Error.Ok;
     }
 
@@ -48,7 +50,8 @@ public partial class TextServer : RefCounted
 
     internal Rid Register(byte[] data)
     {
-        var info = CreateFont(data, GetFontOffsetForIndex(data, 0)) ?? throw new InvalidDataException("not a font file");
+        var offset = GetFontOffsetForIndex(data, 0);
+        var info = (offset < 0 ? null : CreateFont(data, offset)) ?? throw new InvalidDataException("not a font file");
         lock (_fonts)
         {
             _data.Add(data);
