@@ -79,7 +79,7 @@ public sealed class MugaPower : PowerModel
         }
 
         var bonusStacks = this.Amount / 10;
-        if (bonusStacks <= 0) return;
+        if (bonusStacks <= 0 || amount <= 0m) return;
         
         if (power is PoisePower && power.Owner == this.Owner)
         {

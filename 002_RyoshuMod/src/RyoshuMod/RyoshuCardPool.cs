@@ -99,7 +99,6 @@ public sealed class RyoshuCardPool : CardPoolModel
             ModelDb.Card<DeterminationStrike>(),
             ModelDb.Card<Dihuixing>(),
             ModelDb.Card<DrinkingBlood>(),
-            ModelDb.Card<Emptiness>(),
             ModelDb.Card<EraseMe>(),
             ModelDb.Card<FlashBack>(),
             ModelDb.Card<Foresee>(),

@@ -109,7 +109,7 @@ internal static class RyoshuCombatHelper
         if (mode == EraseMode.Select)
         {
             // ---- 手选 ----
-            var prefs = new CardSelectorPrefs(CardSelectorPrefs.ExhaustSelectionPrompt, 0, maxSelectable);
+            var prefs = new CardSelectorPrefs(prompt ?? CardSelectorPrefs.ExhaustSelectionPrompt, 0, maxSelectable);
             if (source == EraseSource.Hand)
                 selected = (await CardSelectCmd.FromHand(choiceContext, owner, prefs, null, null))
                     .OrderBy(c => c.Id.Entry).ToList();
@@ -188,7 +188,7 @@ internal static class RyoshuCombatHelper
 
         var maxSelectable = Math.Min(amount, candidates.Count);
         var prefs = new CardSelectorPrefs(
-            new MegaCrit.Sts2.Core.Localization.LocString("card_selection", "TO_DISCARD"),
+            prompt ?? new MegaCrit.Sts2.Core.Localization.LocString("card_selection", "TO_PLAY"),
             0, maxSelectable);
 
         var selected = (await CardSelectCmd.FromSimpleGrid(
