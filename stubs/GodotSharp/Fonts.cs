@@ -16,8 +16,7 @@ public partial class FontFile : Font
     public Error LoadDynamicFont(string path)
     {
         try { FontRid = TextServerManager.GetPrimaryInterface().Register(File.ReadAllBytes(path)); }
-        catch (Exception e) when (e is IOException or UnauthorizedAccessException) { return Error.FileNotFound; }
-        catch (InvalidDataException) { return Error.Failed; }
+        catch (Exception e) when (e is IOException or UnauthorizedAccessException or InvalidDataException) { return Error.Failed; }
         return Error.Ok;
     }
 
