@@ -101,8 +101,8 @@ public static class TextInputDialog
             int selectedIdx = 0;
             for (int i = 0; i < fontList.Count; i++)
             {
-                fontPicker.AddItem(fontList[i].Item1, i);
-                if (fontList[i].Item1 == Config.Data.FontName)
+                fontPicker.AddItem(fontList[i].Name, i);
+                if (fontList[i].Name == Config.Data.FontName)
                     selectedIdx = i;
             }
             fontPicker.Selected = selectedIdx;
@@ -111,7 +111,7 @@ public static class TextInputDialog
                 int i = (int)idx;
                 if (i >= 0 && i < fontList.Count)
                 {
-                    Config.Data.FontName = fontList[i].Item1;
+                    Config.Data.FontName = fontList[i].Name;
                     Config.Save();
                 }
             };
