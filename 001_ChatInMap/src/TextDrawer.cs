@@ -147,13 +147,13 @@ public static class TextDrawer
         }
 
         float lineRawWidth = 0f;
-        float refactorX = 0f;
+        float estimatedLineX = 0f;
         foreach (char c in text)
         {
-            if (c == '\n' || c == '\r') { lineRawWidth = Math.Max(lineRawWidth, refactorX); refactorX = 0f; continue; }
-            refactorX += FontSize * 0.5f;
+            if (c == '\n' || c == '\r') { lineRawWidth = Math.Max(lineRawWidth, estimatedLineX); estimatedLineX = 0f; continue; }
+            estimatedLineX += FontSize * 0.5f;
         }
-        lineRawWidth = Math.Max(lineRawWidth, refactorX);
+        lineRawWidth = Math.Max(lineRawWidth, estimatedLineX);
         result.TotalWidth = Math.Max(Math.Max(widestLineX, cursorX), lineRawWidth);
         result.TotalHeight = bottomY > topY ? bottomY - topY : FontSize;
 
