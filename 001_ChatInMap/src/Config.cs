@@ -19,7 +19,7 @@ public static class Config
 
         public float FontScale { get; set; } = 1.1f;
 
-        public string FontName { get; set; } = "(Default Font)";
+        public string FontName { get; set; } = TextDrawer.DefaultFontName;
     }
 
     public static ConfigData Data { get; private set; } = new();

@@ -66,7 +66,7 @@ public static class KeyBindUI
         {
             if (Config.Data.ClearDrawingsKey == keycode)
             {
-                Config.Data.ClearDrawingsKey = 0;
+                Config.Data.ClearDrawingsKey = Key.None;
                 Toast.Show(Locale.Get("toast_conflict", Locale.Get("key_clear")));
             }
             Config.Data.TextInputKey = keycode;
@@ -75,7 +75,7 @@ public static class KeyBindUI
         {
             if (Config.Data.TextInputKey == keycode)
             {
-                Config.Data.TextInputKey = 0;
+                Config.Data.TextInputKey = Key.None;
                 Toast.Show(Locale.Get("toast_conflict", Locale.Get("key_textinput")));
             }
             Config.Data.ClearDrawingsKey = keycode;
