@@ -197,7 +197,6 @@ public static partial class DragPlaceHandler
 
         try
         {
-            int drawn = 0;
             foreach (var polyline in contours.AllPolylines)
             {
                 if (polyline.Count < 2) continue;
@@ -254,7 +253,6 @@ public static partial class DragPlaceHandler
                 }
                 // Each polyline becomes its own separate stroke.
                 drawings.StopLineLocal();
-                drawn++;
             }
         }
         catch (Exception ex)
