@@ -46,7 +46,7 @@ public sealed class DestoryJoint : CardModel
         ArgumentNullException.ThrowIfNull(cardPlay.Target, "cardPlay.Target");
         await DamageCmd.Attack(this.DynamicVars.Damage.BaseValue).FromCard((CardModel) this).Targeting(cardPlay.Target).WithHitFx("vfx/vfx_attack_blunt").WithAttackerAnim(RyoshuCombatHelper.GetRandomShortAttackAnim(Owner), 0.2f).Execute(choiceContext);
         
-        if (RyoshuSimpleAHelper.GetPreviousPlayedCardType(this) == CardType.Skill)
+        if (RyoshuCardHelper.GetPreviousPlayedCardType(this) == CardType.Skill)
         {
             await PowerCmd.Apply<VulnerablePower>(cardPlay.Target, DynamicVars["VulnerablePower"].IntValue, Owner.Creature, this);
         }

@@ -28,7 +28,7 @@ public sealed class AirBladeBeta() : CardModel(1, CardType.Attack, CardRarity.Co
             .WithHitFx("vfx/vfx_attack_slash")
             .WithAttackerAnim(RyoshuCombatHelper.GetRandomShortAttackAnim(Owner), 0.2f)
             .Execute(choiceContext);
-        if (RyoshuSimpleAHelper.GetPreviousPlayedCardType(this) == CardType.Attack)
+        if (RyoshuCardHelper.GetPreviousPlayedCardType(this) == CardType.Attack)
         {
             await RyoshuCombatHelper.GainPoisePower(Owner, DynamicVars["PoisePower"].IntValue, this);
         }

@@ -26,7 +26,7 @@ public sealed class Boomerang() : CardModel(1, CardType.Attack, CardRarity.Commo
             .WithHitFx("vfx/vfx_attack_slash")
             .WithAttackerAnim(RyoshuCombatHelper.GetRandomShortAttackAnim(Owner), 0.2f)
             .Execute(choiceContext);
-        var cards = await RyoshuSimpleBHelper.TakeFromDiscard(choiceContext, Owner, DynamicVars.Cards.IntValue);
+        var cards = await RyoshuCardHelper.TakeFromDiscard(choiceContext, Owner, DynamicVars.Cards.IntValue);
         foreach (var card in cards)
         {
             await CardPileCmd.Add(card, PileType.Hand);

@@ -30,7 +30,7 @@ public sealed class ContemptAwe() : CardModel(0, CardType.Attack, CardRarity.Cur
             .WithHitFx("vfx/vfx_attack_slash")
             .WithAttackerAnim(RyoshuCombatHelper.GetRandomShortAttackAnim(Owner), 0.2f)
             .Execute(choiceContext);
-        if (RyoshuSimpleAHelper.IsTargetAttacking(cardPlay.Target))
+        if (RyoshuCardHelper.IsTargetAttacking(cardPlay.Target))
         {
             await PowerCmd.Apply<VulnerablePower>(cardPlay.Target, DynamicVars["VulnerablePower"].IntValue, Owner.Creature, this);
         }

@@ -28,7 +28,7 @@ public sealed class Ilai() : CardModel(1, CardType.Attack, CardRarity.Uncommon, 
             .WithHitFx("vfx/vfx_attack_slash")
             .WithAttackerAnim(RyoshuCombatHelper.GetRandomShortAttackAnim(Owner), 0.2f)
             .Execute(choiceContext);
-        if (RyoshuSimpleAHelper.GetPreviousPlayedCardType(this) == CardType.Skill)
+        if (RyoshuCardHelper.GetPreviousPlayedCardType(this) == CardType.Skill)
         {
             await PowerCmd.Apply<BleedPower>(cardPlay.Target, DynamicVars["BleedPower"].IntValue, Owner.Creature, this);
         }

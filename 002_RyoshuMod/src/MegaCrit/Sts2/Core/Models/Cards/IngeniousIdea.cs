@@ -22,7 +22,7 @@ public sealed class IngeniousIdea() : CardModel(1, CardType.Skill, CardRarity.Un
     {
         await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
         await CardPileCmd.Draw(choiceContext, DynamicVars["CardNum"].BaseValue, Owner);
-        if (RyoshuSimpleAHelper.GetPreviousPlayedCardType(this) == CardType.Skill)
+        if (RyoshuCardHelper.GetPreviousPlayedCardType(this) == CardType.Skill)
         {
             await PlayerCmd.GainEnergy(DynamicVars.Energy.BaseValue, Owner);
         }

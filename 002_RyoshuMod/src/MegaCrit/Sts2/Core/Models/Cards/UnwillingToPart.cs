@@ -18,7 +18,7 @@ public sealed class UnwillingToPart() : CardModel(1, CardType.Skill, CardRarity.
     protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
     {
         await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
-        var cards = await RyoshuSimpleBHelper.TakeFromDiscard(choiceContext, Owner, DynamicVars["CardNum"].IntValue);
+        var cards = await RyoshuCardHelper.TakeFromDiscard(choiceContext, Owner, DynamicVars["CardNum"].IntValue);
         foreach (var card in cards)
         {
             await CardPileCmd.Add(card, PileType.Hand);

@@ -91,7 +91,7 @@ using MegaCrit.Sts2.Core.Unlocks;
 
 namespace RyoshuMod;
 
-internal static class RyoshuSimpleBHelper
+internal static partial class RyoshuCardHelper
 {
     /// <summary>
     /// Has the owner pick exactly min(count, discard size) cards from their discard pile and

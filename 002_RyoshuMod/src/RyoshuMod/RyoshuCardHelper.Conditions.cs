@@ -93,7 +93,7 @@ using MegaCrit.Sts2.Core.Unlocks;
 
 namespace RyoshuMod;
 
-internal static class RyoshuSimpleAHelper
+internal static partial class RyoshuCardHelper
 {
     /// <summary>
     /// Returns the type of the latest card this owner started playing this turn, other than
