@@ -153,7 +153,7 @@ internal static class RyoshuCombatHelper
     // ============================================================
 
     /// <summary>获取所有检测卡（含 Exhaust 关键字的卡）</summary>
-    public static List<CardModel> GetSlyCardsFromExhaust(Player owner)
+    public static List<CardModel> GetRecallableCardsFromExhaust(Player owner)
     {
         var pile = PileType.Exhaust.GetPile(owner);
         return pile.Cards.Where(c => c.Keywords.Contains(CardKeyword.Exhaust)).ToList();
@@ -183,7 +183,7 @@ internal static class RyoshuCombatHelper
         int amount,
         MegaCrit.Sts2.Core.Localization.LocString? prompt = null)
     {
-        var candidates = GetSlyCardsFromExhaust(owner);
+        var candidates = GetRecallableCardsFromExhaust(owner);
         if (candidates.Count == 0 || amount <= 0) return;
 
         var maxSelectable = Math.Min(amount, candidates.Count);
@@ -217,7 +217,7 @@ internal static class RyoshuCombatHelper
         Player owner,
         int amount)
     {
-        var candidates = GetSlyCardsFromExhaust(owner);
+        var candidates = GetRecallableCardsFromExhaust(owner);
         if (candidates.Count == 0 || amount <= 0) return;
 
         var count = Math.Min(amount, candidates.Count);
@@ -252,7 +252,7 @@ internal static class RyoshuCombatHelper
         PlayerChoiceContext choiceContext,
         Player owner)
     {
-        var cards = GetSlyCardsFromExhaust(owner);
+        var cards = GetRecallableCardsFromExhaust(owner);
         if (cards.Count == 0) return;
 
         bool first = true;
