@@ -21,12 +21,11 @@ internal static class HandPosOverflowAnglePatch
         if (handSize <= 10)
             return true;
 
-        float num = (float)cardIndex / (float)(handSize - 1) * 9f;
-        var num2 = (int)num;
-        int num3 = Math.Clamp(num2, 0, 8);
-        float t = num - (float)num3;
+        float curveIndex = (float)cardIndex / (handSize - 1) * 9f;
+        int segment = Math.Clamp((int)curveIndex, 0, 8);
+        float t = curveIndex - segment;
 
-        __result = Max[num3] + (Max[num3 + 1] - Max[num3]) * t;
+        __result = Max[segment] + (Max[segment + 1] - Max[segment]) * t;
         return false;
     }
 }
@@ -54,12 +53,11 @@ internal static class HandPosOverflowPositionPatch
         if (handSize <= 10)
             return true;
 
-        float num = (float)cardIndex / (float)(handSize - 1) * 9f;
-        var num2 = (int)num;
-        int num3 = Math.Clamp(num2, 0, 8);
-        float alpha = num - (float)num3;
+        float curveIndex = (float)cardIndex / (handSize - 1) * 9f;
+        int segment = Math.Clamp((int)curveIndex, 0, 8);
+        float alpha = curveIndex - segment;
 
-        __result = Max[num3].Lerp(Max[num3 + 1], alpha);
+        __result = Max[segment].Lerp(Max[segment + 1], alpha);
         return false;
     }
 }
