@@ -13,7 +13,7 @@ public sealed class CriticalRhythmPower : PowerModel, IOnPoisePowerTriggered
 
     public override PowerStackType StackType => PowerStackType.Counter;
 
-    public async Task OnPoisePowerTriggered(AttackCommand command, PowerModel PoisePower)
+    public async Task OnPoisePowerTriggered(AttackCommand command, PowerModel poisePower)
     {
         if (command.Attacker != Owner)
         {
