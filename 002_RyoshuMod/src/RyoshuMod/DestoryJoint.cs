@@ -36,7 +36,7 @@ public sealed class DestoryJoint : CardModel
     {
         get
         {
-            CardPlayStartedEntry? cardPlayStartedEntry = CombatManager.Instance.History.CardPlaysStarted.LastOrDefault<CardPlayStartedEntry>((Func<CardPlayStartedEntry, bool>) (e => e.CardPlay.Card.Owner == this.Owner && e.HappenedThisTurn(this.CombatState) && e.CardPlay.Card != this));
+            CardPlayStartedEntry? cardPlayStartedEntry = CombatManager.Instance.History.CardPlaysStarted.LastOrDefault(e => e.CardPlay.Card.Owner == this.Owner && e.HappenedThisTurn(this.CombatState) && e.CardPlay.Card != this);
             return cardPlayStartedEntry != null && cardPlayStartedEntry.CardPlay.Card.Type == CardType.Skill;
         }
     }
@@ -44,7 +44,7 @@ public sealed class DestoryJoint : CardModel
     protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
     {
         ArgumentNullException.ThrowIfNull(cardPlay.Target, "cardPlay.Target");
-        await DamageCmd.Attack(this.DynamicVars.Damage.BaseValue).FromCard((CardModel) this).Targeting(cardPlay.Target).WithHitFx("vfx/vfx_attack_blunt").WithAttackerAnim(RyoshuCombatHelper.GetRandomShortAttackAnim(Owner), 0.2f).Execute(choiceContext);
+        await DamageCmd.Attack(this.DynamicVars.Damage.BaseValue).FromCard(this).Targeting(cardPlay.Target).WithHitFx("vfx/vfx_attack_blunt").WithAttackerAnim(RyoshuCombatHelper.GetRandomShortAttackAnim(Owner), 0.2f).Execute(choiceContext);
         
         if (RyoshuCardHelper.GetPreviousPlayedCardType(this) == CardType.Skill)
         {

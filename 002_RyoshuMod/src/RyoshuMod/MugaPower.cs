@@ -53,12 +53,12 @@ public sealed class MugaPower : PowerModel
         
         if (dealer == this.Owner)
         {
-            return 1m + (decimal) this.Amount * 0.02M;
+            return 1m + this.Amount * 0.02M;
         }
         
         if (target == this.Owner)
         {
-            var mult = 1m - (decimal) this.Amount * 0.01M;
+            var mult = 1m - this.Amount * 0.01M;
             if (mult < 0m) mult = 0m;
             return mult;
         }
@@ -131,7 +131,7 @@ public sealed class MugaPower : PowerModel
         NAudioManager.Instance?.SetBgmVol(0.0f);
         await CreatureCmd.TriggerAnim(this.Owner, "Ego", 0.1f);
         RyoshuAudioHelper.PlayBgm("res://audio/ryoshu/araya_bgm.ogg");
-        var poolList = ryoshu.EgoPool.GetUnlockedCards(player.UnlockState, player.RunState.CardMultiplayerConstraint).ToList<CardModel>();
+        var poolList = ryoshu.EgoPool.GetUnlockedCards(player.UnlockState, player.RunState.CardMultiplayerConstraint).ToList();
         if (poolList.Count == 0)
         {
             Log.Info("[MugaPower] ERROR: EgoPool empty");

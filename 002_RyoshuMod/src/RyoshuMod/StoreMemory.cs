@@ -137,10 +137,9 @@ public sealed class StoreMemory : RyoshuCard
             RyoshuCombatHelper.EraseMode.Random
         );
 
-        // Draw takes a decimal count, hence the cast.
         await CardPileCmd.Draw(
             choiceContext,
-            (decimal)cardCount,
+            cardCount,
             Owner
         );
     }

@@ -19,9 +19,9 @@ public sealed class Faded() : CardModel(1, CardType.Skill, CardRarity.Uncommon, 
 
     protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay) {
         await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
-        await RyoshuCombatHelper.Erase(choiceContext, Owner, (int)DynamicVars["ErasePower"].BaseValue, RyoshuCombatHelper.EraseSource.Hand, RyoshuCombatHelper.EraseMode.Random);
+        await RyoshuCombatHelper.Erase(choiceContext, Owner, DynamicVars["ErasePower"].IntValue, RyoshuCombatHelper.EraseSource.Hand, RyoshuCombatHelper.EraseMode.Random);
         
-        var cards = await CardPileCmd.Draw(choiceContext, DynamicVars["CardNum"].BaseValue, Owner);
+        await CardPileCmd.Draw(choiceContext, DynamicVars["CardNum"].BaseValue, Owner);
     }
 
     protected override void OnUpgrade() {

@@ -46,7 +46,7 @@ public sealed class FlashBack()
             .WithAttackerAnim(RyoshuCombatHelper.GetRandomShortAttackAnim(Owner), attackAnimDelay)
             .WithHitFx("vfx/vfx_attack_slash", null, "slash_attack.mp3")
             .Execute(choiceContext);
-        var erasingCards = await RyoshuCombatHelper.Erase(choiceContext, Owner, (int)DynamicVars["ErasePower"].BaseValue, RyoshuCombatHelper.EraseSource.DiscardPile, RyoshuCombatHelper.EraseMode.Select);
+        await RyoshuCombatHelper.Erase(choiceContext, Owner, DynamicVars["ErasePower"].IntValue, RyoshuCombatHelper.EraseSource.DiscardPile, RyoshuCombatHelper.EraseMode.Select);
         var toHand = PileType.Discard.GetPile(Owner).Cards.TakeRandom(DynamicVars["CardNum"].IntValue, Owner.RunState.Rng.CombatCardSelection);
         foreach (var card in toHand)
         {

@@ -21,7 +21,7 @@ public sealed class FogFilled() : CardModel(1, CardType.Skill, CardRarity.Uncomm
         await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
         await RyoshuCombatHelper.GainPoisePower(Owner, DynamicVars["PoisePower"].IntValue, this);
         
-        var cards = await CardPileCmd.Draw(choiceContext, DynamicVars["CardNum"].BaseValue, Owner);
+        await CardPileCmd.Draw(choiceContext, DynamicVars["CardNum"].BaseValue, Owner);
     }
 
     protected override void OnUpgrade() {

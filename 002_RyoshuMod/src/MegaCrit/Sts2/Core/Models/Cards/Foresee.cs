@@ -47,8 +47,8 @@ public sealed class Foresee()
             .WithHitFx("vfx/vfx_attack_slash", null, "slash_attack.mp3")
             .Execute(choiceContext);
         
-        var erasingCards = await RyoshuCombatHelper.Erase(choiceContext, Owner, (int)DynamicVars["ErasePower"].BaseValue, RyoshuCombatHelper.EraseSource.DrawPile, RyoshuCombatHelper.EraseMode.Select);
-        var cards = await CardPileCmd.Draw(choiceContext, DynamicVars["CardNum"].BaseValue, Owner);
+        await RyoshuCombatHelper.Erase(choiceContext, Owner, DynamicVars["ErasePower"].IntValue, RyoshuCombatHelper.EraseSource.DrawPile, RyoshuCombatHelper.EraseMode.Select);
+        await CardPileCmd.Draw(choiceContext, DynamicVars["CardNum"].BaseValue, Owner);
     }
 
     protected override void OnUpgrade()
