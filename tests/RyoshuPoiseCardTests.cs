@@ -1,4 +1,4 @@
-public class RyoshuCardsITests : RyoshuCardTest
+public class RyoshuPoiseCardTests : RyoshuCardTest
 {
     [Theory]
     [InlineData("AirBladeAlpha", "", "energy-1 e0.hp-8", "energy-1 e0.hp-11")]

@@ -1,4 +1,4 @@
-public class RyoshuCardsIITests : RyoshuCardTest
+public class RyoshuBleedCardTests : RyoshuCardTest
 {
     [Theory]
     [InlineData("BleedingDagger", "", "e0.hp-3 e0.Bleed+2", "e0.hp-4 e0.Bleed+3")]

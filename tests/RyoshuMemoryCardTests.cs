@@ -1,4 +1,4 @@
-public class RyoshuCardsIIITests : RyoshuCardTest
+public class RyoshuMemoryCardTests : RyoshuCardTest
 {
     [Theory]
     [InlineData("Bizarre", "power BleedPower 100 1;end", "draw-1 exhaust+1 Muga+3 e0.hp-6", "energy+1 draw-1 exhaust+1 Muga+3 e0.hp-6")]
